@@ -1,0 +1,528 @@
+using System;
+using System.Runtime.InteropServices;
+using TorviLix;
+
+internal partial class Module1
+{
+internal static unsafe void fat(CQpdFittingSize* a, CQpd.partClassId pcId)
+{
+*(int*)a = (int)pcId;
+}
+internal static unsafe CQpdFittingSize* fbn(CQpdFittingSizeArray* a, int i)
+{
+return (CQpdFittingSize*)gdb((CObjArray*)a, i);
+}
+[return: MarshalAs(UnmanagedType.U1)]
+internal static unsafe bool fbo(CQpdFittingSizeArray* a, CQpdFittingSize* fs)
+{
+return gdc((CObjArray*)a, (void*)fs);
+}
+internal static unsafe void fbo(CQpdFittingSizeArray* a, CQpdFittingSizeArray* fsa)
+{
+gdc((CObjArray*)a, (CObjArray*)fsa);
+}
+internal static unsafe CQpdFittingSizeArray* fbp(CQpdFittingSizeArray* a, CQpdFittingSizeArray* b)
+{
+// Returns a so that calls can be chained. The contents of b are only passed to gcz, never freed
+// here.
+gcz((CObjArray*)a, (CObjArray*)b);
+return a;
+}
+internal static unsafe int fbq(CQpdDuctSeries* a)
+{
+return *(int*)a;
+}
+internal static unsafe void fbr(CQpdDuctSeries* a, int id)
+{
+*(int*)a = id;
+}
+internal static unsafe CQpdDuctSeries* fcw(CQpdDuctSeriesArray* a, int i)
+{
+return (CQpdDuctSeries*)gdb((CObjArray*)a, i);
+}
+[return: MarshalAs(UnmanagedType.U1)]
+internal static unsafe bool fcx(CQpdDuctSeriesArray* a, CQpdDuctSeries* ds)
+{
+return gdc((CObjArray*)a, (void*)ds);
+}
+internal static unsafe void fcx(CQpdDuctSeriesArray* a, CQpdDuctSeriesArray* sa)
+{
+gdc((CObjArray*)a, (CObjArray*)sa);
+}
+internal static unsafe CQpdDuctSeries* fdb(CQpdDuctSeriesArray* a, char* seriesId)
+{
+return (CQpdDuctSeries*)gdi((CObjArray*)a, seriesId);
+}
+internal static unsafe CQpdDuctSeriesArray* fdc(CQpdDuctSeriesArray* a, CQpdDuctSeriesArray* b)
+{
+gcz((CObjArray*)a, (CObjArray*)b);
+return a;
+}
+internal static unsafe short fde(CQpdInsuMaxSize* a)
+{
+return *(short*)a;
+}
+internal static unsafe void fdf(CQpdInsuMaxSize* a, short wmax)
+{
+*(short*)a = wmax;
+}
+internal static unsafe CQpdInsuMaxSize* fdm(CQpdInsuMaxSizeArray* a, int i)
+{
+return (CQpdInsuMaxSize*)gdb((CObjArray*)a, i);
+}
+[return: MarshalAs(UnmanagedType.U1)]
+internal static unsafe bool fdn(CQpdInsuMaxSizeArray* a, CQpdInsuMaxSize* ms)
+{
+return gdc((CObjArray*)a, (void*)ms);
+}
+internal static unsafe void fdn(CQpdInsuMaxSizeArray* a, CQpdInsuMaxSizeArray* ma)
+{
+gdc((CObjArray*)a, (CObjArray*)ma);
+}
+internal static unsafe void fdo(CQpdInsuMaxSizeArray* a)
+{
+gcv((CBinArray*)a);
+}
+internal static unsafe int fdq(CQpdInsuSeries* a)
+{
+return *(int*)a;
+}
+internal static unsafe void fdr(CQpdInsuSeries* a, int id)
+{
+*(int*)a = id;
+}
+internal static unsafe CQpdInsuSeries* feb(CQpdInsuSeriesArray* a, int i)
+{
+return (CQpdInsuSeries*)gdb((CObjArray*)a, i);
+}
+[return: MarshalAs(UnmanagedType.U1)]
+internal static unsafe bool fec(CQpdInsuSeriesArray* a, CQpdInsuSeries* @is)
+{
+return gdc((CObjArray*)a, (void*)@is);
+}
+internal static unsafe void fec(CQpdInsuSeriesArray* a, CQpdInsuSeriesArray* ia)
+{
+gdc((CObjArray*)a, (CObjArray*)ia);
+}
+internal static unsafe CQpdInsuSeries* feg(CQpdInsuSeriesArray* a, char* userCode)
+{
+return (CQpdInsuSeries*)gdi((CObjArray*)a, userCode);
+}
+internal static unsafe CQpdInsuSeriesArray* feh(CQpdInsuSeriesArray* a, CQpdInsuSeriesArray* b)
+{
+gcz((CObjArray*)a, (CObjArray*)b);
+return a;
+}
+internal static unsafe float fel(CQpdPipeSeriesSize* a)
+{
+// The native size value is the float stored at offset 0.
+float t = *(float*)a;
+return t;
+}
+internal static unsafe CQpdPipeSeriesSize* fer(CQpdPipeSeriesSizeArray* a, int i)
+{
+return (CQpdPipeSeriesSize*)gdb((CObjArray*)a, i);
+}
+[return: MarshalAs(UnmanagedType.U1)]
+internal static unsafe bool fes(CQpdPipeSeriesSizeArray* a, CQpdPipeSeriesSize* ps)
+{
+return gdc((CObjArray*)a, (void*)ps);
+}
+internal static unsafe void fes(CQpdPipeSeriesSizeArray* a, CQpdPipeSeriesSizeArray* psa)
+{
+gdc((CObjArray*)a, (CObjArray*)psa);
+}
+internal static unsafe void fet(CQpdPipeSeriesSizeArray* a)
+{
+gcv((CBinArray*)a);
+}
+internal static unsafe int fev(CQpdPipeSeries* a)
+{
+return *(int*)a;
+}
+internal static unsafe void few(CQpdPipeSeries* a, int id)
+{
+*(int*)a = id;
+}
+internal static unsafe CQpdPipeSeries* fgf(CQpdPipeSeriesArray* a, int i)
+{
+return (CQpdPipeSeries*)gdb((CObjArray*)a, i);
+}
+[return: MarshalAs(UnmanagedType.U1)]
+internal static unsafe bool fgg(CQpdPipeSeriesArray* a, CQpdPipeSeries* ps)
+{
+return gdc((CObjArray*)a, (void*)ps);
+}
+internal static unsafe void fgg(CQpdPipeSeriesArray* a, CQpdPipeSeriesArray* sa)
+{
+gdc((CObjArray*)a, (CObjArray*)sa);
+}
+internal static unsafe CQpdPipeSeries* fgk(CQpdPipeSeriesArray* a, char* seriesId)
+{
+return (CQpdPipeSeries*)gdi((CObjArray*)a, seriesId);
+}
+/// <summary>
+/// This overload looks up by integer id, while the char* overload above looks up by string.
+/// </summary>
+internal static unsafe CQpdPipeSeries* fgk(CQpdPipeSeriesArray* a, int hardId)
+{
+return (CQpdPipeSeries*)gdg((CObjArray*)a, hardId);
+}
+internal static unsafe CQpdPipeSeriesArray* fgl(CQpdPipeSeriesArray* a, CQpdPipeSeriesArray* b)
+{
+gcz((CObjArray*)a, (CObjArray*)b);
+return a;
+}
+internal static unsafe short fgu(CQpdDuctManifold* a)
+{
+return 1;
+}
+internal static unsafe int fha(CQpdVariableSetItem* a)
+{
+return *(int*)a;
+}
+internal static unsafe void fhb(CQpdVariableSetItem* a, int id)
+{
+*(int*)a = id;
+}
+internal static unsafe CQpdVariableSetItem* fhm(CQpdVariableSet* a, int i)
+{
+return (CQpdVariableSetItem*)gdb((CObjArray*)a, i);
+}
+[return: MarshalAs(UnmanagedType.U1)]
+internal static unsafe bool fhq(CQpdVariableSet* a, CQpdVariableSetItem* vsi)
+{
+return gdc((CObjArray*)a, (void*)vsi);
+}
+internal static unsafe void fhq(CQpdVariableSet* a, CQpdVariableSet* vs)
+{
+gdc((CObjArray*)a, (CObjArray*)vs);
+}
+internal static unsafe CQpdVariableSet* fhr(CQpdVariableSet* a, CQpdVariableSet* b)
+{
+gcz((CObjArray*)a, (CObjArray*)b);
+return a;
+}
+internal static unsafe CFileUpdateInfo* fhv(CFileUpdateInfoArray* a, int i)
+{
+return (CFileUpdateInfo*)gdb((CObjArray*)a, i);
+}
+[return: MarshalAs(UnmanagedType.U1)]
+internal static unsafe bool fhw(CFileUpdateInfoArray* a, CFileUpdateInfo* ui)
+{
+return gdc((CObjArray*)a, (void*)ui);
+}
+internal static unsafe void fhw(CFileUpdateInfoArray* a, CFileUpdateInfoArray* ua)
+{
+gdc((CObjArray*)a, (CObjArray*)ua);
+}
+internal static unsafe void fhx(CFileUpdateInfoArray* a)
+{
+gcv((CBinArray*)a);
+}
+internal static unsafe int fio(CQpdCurve* a)
+{
+return *(int*)a;
+}
+internal static unsafe short fip(CQpdAirDeviceDimData* a)
+{
+return *(short*)a;
+}
+internal static unsafe short fix(CQpdRectangleRange* a)
+{
+return *(short*)a;
+}
+[return: MarshalAs(UnmanagedType.U1)]
+internal static unsafe bool fji(CQpdProductCalculator* a)
+{
+// Any nonzero first byte counts as true. The U1 attribute marshals the result back as a single
+// byte.
+return 0 != *(byte*)a;
+}
+[return: MarshalAs(UnmanagedType.U1)]
+internal static unsafe bool fjt(CQpdAHUCalculator* a)
+{
+return 0 != *(byte*)a;
+}
+internal static unsafe void fjv(CQpdAHUCalculator* a)
+{
+gdj((CQpdProductCalculator*)a);
+}
+internal static unsafe short fjy(CQpdProductSearchItem* a)
+{
+return *(short*)a;
+}
+internal static unsafe void fjz(CQpdProductSearchItem* a, short typeId)
+{
+*(short*)a = typeId;
+}
+internal static unsafe CQpdProductSearchItem* fko(CQpdProductSearchResults* a, int i)
+{
+return (CQpdProductSearchItem*)gdb((CObjArray*)a, i);
+}
+[return: MarshalAs(UnmanagedType.U1)]
+internal static unsafe bool fkp(CQpdProductSearchResults* a, CQpdProductSearchItem* si)
+{
+return gdc((CObjArray*)a, (void*)si);
+}
+internal static unsafe void fkp(CQpdProductSearchResults* a, CQpdProductSearchResults* ra)
+{
+gdc((CObjArray*)a, (CObjArray*)ra);
+}
+internal static unsafe CQpdProductSearchResults* fkq(CQpdProductSearchResults* a, CQpdProductSearchResults* b)
+{
+gcz((CObjArray*)a, (CObjArray*)b);
+return a;
+}
+internal static unsafe int* fkr(CQpdProductSearchFilterItem* a)
+{
+return (int*)a;
+}
+internal static unsafe int goy(CQpdProductSearchFilterItem* a)
+{
+return *(int*)a;
+}
+internal static unsafe CQpdProductSearchFilterItem* fla(CQpdProductSearchFilterArray* a, int i)
+{
+return (CQpdProductSearchFilterItem*)gdb((CObjArray*)a, i);
+}
+[return: MarshalAs(UnmanagedType.U1)]
+internal static unsafe bool flb(CQpdProductSearchFilterArray* a, CQpdProductSearchFilterItem* fi)
+{
+return gdc((CObjArray*)a, (void*)fi);
+}
+internal static unsafe void flb(CQpdProductSearchFilterArray* a, CQpdProductSearchFilterArray* fa)
+{
+gdc((CObjArray*)a, (CObjArray*)fa);
+}
+internal static unsafe sbyte* flk(CQpdProductSearch* a)
+{
+return (sbyte*)a;
+}
+internal static float ceil(float _X)
+{
+return ceilf(_X);
+}
+internal static float floor(float _X)
+{
+return floorf(_X);
+}
+internal static unsafe sbyte* strchr(sbyte* _Str, int _Ch)
+{
+return (sbyte*)gpb(_Str, _Ch);
+}
+internal static float abs(float _X)
+{
+// Widening to double and narrowing back is exact for every float, so the result matches a
+// single-precision absolute value.
+return (float)Math.Abs((double)_X);
+}
+internal static unsafe int fmm(CQpdLwProfile* a)
+{
+return *(int*)a;
+}
+internal static unsafe CQpdExcludeItem* fmr(CQpdExcludeItemArray* a, int i)
+{
+return (CQpdExcludeItem*)gdb((CObjArray*)a, i);
+}
+[return: MarshalAs(UnmanagedType.U1)]
+internal static unsafe bool fms(CQpdExcludeItemArray* a, CQpdExcludeItem* ex)
+{
+return gdc((CObjArray*)a, (void*)ex);
+}
+internal static unsafe int* fmt(CQpdGroup* a)
+{
+return (int*)a;
+}
+internal static unsafe CQpdGroup* fnh(CQpdGroupArray* a, int i)
+{
+return (CQpdGroup*)gdb((CObjArray*)a, i);
+}
+[return: MarshalAs(UnmanagedType.U1)]
+internal static unsafe bool fni(CQpdGroupArray* a, CQpdGroup* g)
+{
+return gdc((CObjArray*)a, (void*)g);
+}
+internal static float sqrt(float _X)
+{
+return sqrtf(_X);
+}
+internal static float log(float _X)
+{
+return logf(_X);
+}
+internal static unsafe char* fob(CThisModule* a)
+{
+return (char*)a;
+}
+internal static unsafe int foh(void* _Dest, sbyte* _Source)
+{
+// _Dest must point to at least 200 writable bytes. strcat_s returns nonzero and does not append
+// when the combined string plus its terminator exceeds 200.
+return strcat_s((sbyte*)_Dest, (ulong)200, _Source);
+}
+internal static unsafe int foi(void* _Dest, sbyte* _Source)
+{
+// The same 200-byte limit applies. A source of 200 characters or more makes strcpy_s fail with a
+// nonzero result.
+return strcpy_s((sbyte*)_Dest, (ulong)200, _Source);
+}
+internal static float log10(float _X)
+{
+return log10f(_X);
+}
+internal static float pow(float _X, float _Y)
+{
+return powf(_X, _Y);
+}
+internal static unsafe void fol(CQpdProductSearchResults* fromNodes, ref CProductSearchItem[] toNodes)
+{
+// toNodes always ends up with exactly length elements. With 5 existing elements and length 3,
+// Array.Resize keeps the first 3, and fok then fills each one in place through ref.
+int i, length = ewb((CObjArray*)fromNodes);
+if (null == toNodes)
+{
+toNodes = new CProductSearchItem[length];
+}
+else
+{
+Array.Resize<CProductSearchItem>(ref toNodes, length);
+}
+i = 0;
+if (0 < length)
+{
+do
+{
+fok(fko(fromNodes, i), ref toNodes[i]);
+++i;
+}
+while (i < length);
+}
+}
+internal static unsafe void foo(CInt16Array* natIds, ref unitId[] mngIds)
+{
+// A length of zero or less always yields an empty array, never null, even when mngIds came in
+// null. Array.Resize allocates in that case.
+int i, len = ecr(natIds);
+if (len > 0)
+{
+Array.Resize<unitId>(ref mngIds, len);
+i = 0;
+if (0 < len)
+{
+do
+{
+// Writing through a ref local updates the array element in place, with no copy.
+ref unitId item = ref mngIds[i];
+// Each native 16-bit value is cast straight to unitId, with no range check against the defined
+// members.
+item = (unitId)frm(natIds, i);
+++i;
+}
+while (i < len);
+}
+}
+else
+{
+Array.Resize<unitId>(ref mngIds, 0);
+}
+}
+}
+namespace Qbase
+{
+public class CQbAttributeIterator : IDisposable
+{
+protected unsafe CQbAttributeInfo* m_ai;
+public unsafe CQbAttributeIterator()
+{
+CQbAttributeInfo* mem = (CQbAttributeInfo*)Module1.@new(12UL);
+bool constructed = false;
+CQbAttributeInfo* info;
+try
+{
+// Ownership of the 12-byte block passes to m_ai only once the native constructor returns. If it
+// throws, the finally block frees the raw memory so nothing leaks. If allocation gave null, m_ai
+// stays null and every member below falls back to a no-op or zero.
+info = (null != mem) ? Module1.fwc(mem) : (CQbAttributeInfo*)null;
+constructed = true;
+}
+finally
+{
+if (!constructed)
+{
+Module1.delete((void*)mem);
+}
+}
+m_ai = info;
+}
+private unsafe void ReleaseNative()
+{
+CQbAttributeInfo* info = m_ai;
+if (null != info)
+{
+Module1.fwd(info);
+Module1.delete((void*)info);
+m_ai = null;
+}
+}
+public unsafe void reset()
+{
+CQbAttributeInfo* info = m_ai;
+if (null != info)
+{
+Module1.fwe(info);
+}
+}
+public unsafe int nmbOfAttributes()
+{
+CQbAttributeInfo* info = m_ai;
+// An iterator whose native list was never created reports 0 attributes instead of dereferencing
+// null.
+return (null != info) ? Module1.fwf(info) : 0;
+}
+/// <summary>
+/// The returned pointer is still owned by this object and becomes dangling after Dispose. Callers
+/// must not delete it or keep it past that point.
+/// </summary>
+protected internal unsafe CQbAttributeInfo* nativeInfo()
+{
+return m_ai;
+}
+private unsafe void FinalizeNative()
+{
+CQbAttributeInfo* info = m_ai;
+if (null != info)
+{
+Module1.fwd(info);
+Module1.delete((void*)info);
+m_ai = null;
+}
+}
+[System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
+protected virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)]bool disposing)
+{
+if (disposing)
+{
+CQbAttributeInfo* info = m_ai;
+// m_ai is cleared after the native destructor and delete run, so a second Dispose call does
+// nothing and never frees the same block twice.
+if (null != info)
+{
+Module1.fwd(info);
+Module1.delete((void*)info);
+m_ai = null;
+}
+}
+else
+{
+FinalizeNative();
+}
+}
+public void Dispose()
+{
+Dispose(true);
+// The native block is already released at this point, so finalization has nothing left to do.
+GC.SuppressFinalize(this);
+}
+}
+}
