@@ -873,7 +873,7 @@ namespace Welvidor.ACADUtils {
 					new MagiCADSystem(
 						GetPartAttribute<string>("", "/Project/" + SystemName + "/System[" + i.ToString() + "]/ID"),
 						GetPartAttribute<string>("", "/Project/" + SystemName + "/System[" + i.ToString() + "]/Name"),
-						SystemName == "Heating" ? MagiDefines.EWA_SystemType.EWA_SYSTEMTYPE_HEATING : (MagiDefines.EWA_SystemType)GetPartAttribute<int>("", "/Project/" + SystemName + "/System[" + i.ToString() + "]/Type/ID"),
+						SystemName == "Heating" ? MagiDefines.EWA_SystemType.EWA_SYSTEMTYPE_HEAT : (MagiDefines.EWA_SystemType)GetPartAttribute<int>("", "/Project/" + SystemName + "/System[" + i.ToString() + "]/Type/ID"),
 						GetPartAttribute<string>("", "/Project/" + SystemName + "/System[" + i.ToString() + "]/UserCode")
 					)
 				);

@@ -1,5 +1,6 @@
 using Welvidor.ACADUtils;
 using Welvidor.Utils;
+using Galbenix.Utils;
 using System;
 using System.Collections.Generic;
 using System.Text;

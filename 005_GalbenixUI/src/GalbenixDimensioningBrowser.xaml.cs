@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using System.Windows;
 using Galbenix.BusinessLogic;
+using Galbenix.Utils;
 using WinForms = System.Windows.Forms;
 using System.Windows.Forms.Integration;
 using Welvidor.ACADUtils;
@@ -135,7 +136,7 @@ namespace Galbenix.UI
                 }
 
 
-                Uri location = new Uri("http://dimensioning.example/magicad.php");
+                Uri location = new Uri(AppConstants.DimensioningServiceUrl);
                 // No navigation happens if the operation was canceled, but InputParametersOK stays
                 // true.
                 if (AppConstants.canceled == false)

@@ -403,7 +403,7 @@ internal static unsafe void foo(CInt16Array* natIds, ref unitId[] mngIds)
 {
 // A length of zero or less always yields an empty array, never null, even when mngIds came in
 // null. Array.Resize allocates in that case.
-int i, len = ecr(natIds);
+int i, len = Int16ArrayCount(natIds);
 if (len > 0)
 {
 Array.Resize<unitId>(ref mngIds, len);
