@@ -210,13 +210,10 @@ namespace Autodesk.AutoCAD.EditorInput
             if (string.IsNullOrWhiteSpace(answer))
                 return new PromptPointResult(PromptStatus.Cancel, new Point3d());
 
-            double[] xyz = new double[3];
             string[] parts = answer.Split(',');
-            for (int i = 0; i < parts.Length; i++)
-            {
-                if (parts.Length != 3 || !double.TryParse(parts[i], NumberStyles.Float, CultureInfo.InvariantCulture, out xyz[i]))
-                    return new PromptPointResult(PromptStatus.Error, new Point3d());
-            }
+            double[] xyz = new double[3];
+            if (parts.Length != 3 || !Enumerable.Range(0, 3).All(i => double.TryParse(parts[i], NumberStyles.Float, CultureInfo.InvariantCulture, out xyz[i])))
+                return new PromptPointResult(PromptStatus.Error, new Point3d());
             return new PromptPointResult(PromptStatus.OK, new Point3d(xyz[0], xyz[1], xyz[2]));
         }
 
