@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Windows.Media.Media3D;
 using Autodesk.AutoCAD.EditorInput;
@@ -67,10 +68,12 @@ namespace Galbenix.BusinessLogic
             else
             {
                 updated = new Dictionary<Shunt, Shunt>();
+                // Each selected unit's stored data is read once, not once for every downloaded shunt.
+                Dictionary<string, string> storedShuntIDs = data.selected_handles.GetHandlesList().Distinct().ToDictionary(h => h, GetStoredShuntID);
                 foreach (Shunt shunt in project.Shunts)
                 {
                     Shunt oldShunt = preUpdateProject.Shunts.Find(s => s.DimAppPosition == shunt.DimAppPosition);
-                    string handle = oldShunt == null ? null : data.selected_handles.GetHandlesList().Find(h => GetStoredShuntID(h) == oldShunt.ShuntID);
+                    string handle = oldShunt == null ? null : data.selected_handles.GetHandlesList().Find(h => storedShuntIDs[h] == oldShunt.ShuntID);
                     if (handle == null)
                     {
                         allPlaced = false;
