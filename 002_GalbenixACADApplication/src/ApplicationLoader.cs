@@ -86,12 +86,22 @@ namespace Galbenix.ACADApplication
         {
             // Each time a drawing becomes current, the handlers move from the previously tracked
             // drawing to the new one, so only one drawing is subscribed at a time.
+            // A later run removes the handlers of an earlier one first, so each event fires once.
             DocumentCollectionEventHandler dcevh = new DocumentCollectionEventHandler(DocActivated);
+            Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.DocumentBecameCurrent -= dcevh;
             Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.DocumentBecameCurrent += dcevh;
 
-            // MdiActiveDocument is null when no drawing is open, and SubscribeToDoc would then
-            // throw on the event hookup.
-            SubscribeToDoc(Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument);
+            if (previousDocument != null)
+            {
+                DesubscribeToDoc(previousDocument);
+            }
+            // MdiActiveDocument is null when no drawing is open; a drawing opened later is hooked
+            // when it becomes current.
+            Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
+            if (doc != null)
+            {
+                SubscribeToDoc(doc);
+            }
         }
 
         public void DocActivated(object sender, DocumentCollectionEventArgs args)

@@ -614,8 +614,8 @@ namespace Welvidor.ACADUtils {
 		/// </summary>
 		public void DisablePagiCADProjectFileAccessChecks()
 		{
-			// This writes 0 to the flag, and that value is passed through as is.
-			SetPartAttribute<int>("", "/dwg/flag/noPrjFileAccessCheck", 0);
+			// Writing 1 to the "no check" flag switches the checks off.
+			SetPartAttribute<int>("", "/dwg/flag/noPrjFileAccessCheck", 1);
 		}
 
 		/// <summary>

@@ -57,15 +57,15 @@ namespace Galbenix.BusinessLogic
                     {
                         string parttypename = data.magiComUtils.GetPartAttribute<string>(handle, "/part/type/name");
                         data.MCPrimarySystemID = data.magiComUtils.GetPartAttribute<string>(handle, "/part/system/id");
-                        // FindIndex returns -1 when the system is not listed, so this string is
-                        // never empty and the check below always passes.
+                        // FindIndex returns -1 when the system is not listed, and the check below
+                        // then refuses the pipe.
                         string syscount = data.MCSystems.FindIndex(m => m.ID == data.MCPrimarySystemID).ToString();
 
                         // Open-end parts are accepted for either role, so the same open end could
                         // be picked as supply and return.
                         if (parttypename == "Pipe/supply" || parttypename.Contains("Open end"))
                         {
-                            if (!String.IsNullOrEmpty(syscount))
+                            if (syscount != "-1")
                             {
                                 try
                                 {

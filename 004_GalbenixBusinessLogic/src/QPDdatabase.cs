@@ -39,8 +39,8 @@ namespace Galbenix.BusinessLogic
         }
 
         /// <summary>
-        /// All shunts share one file object, and the combined result is false if any shunt's final
-        /// save fails.
+        /// All shunts share one file object, and the combined result is false if any shunt's write
+        /// fails.
         /// </summary>
         public bool CreateQPD(List<Shunt> shuntLogicParams)
         {
@@ -57,26 +57,26 @@ namespace Galbenix.BusinessLogic
 
         public bool CreateQPD(Shunt shunt, CQbaseFile qpdFile = null)
         {
+            // Each call reopens the database and closes it at the end, so a shared file object
+            // is opened once for every shunt.
+            CQbaseFile file = qpdFile ?? new CQbaseFile();
             try
             {
                 bool ret = false;
-                // Each call reopens the database and closes it at the end, so a shared file object
-                // is opened once for every shunt.
-                CQbaseFile file = qpdFile ?? new CQbaseFile();
 
-                // ret is overwritten by each call, so only the result of the last saveRec reaches
+                // ret stays false once any call fails, so a failed open, record or save reaches
                 // the caller.
                 ret = file.openDatabase(path + @"\Magiqpd.ddq", AppConstants.GetApplicationLocalDataFilePath(_sessionID + ".qpd"), true);
-                ret = file.createRec(5591880u, shunt.ProductID);
-                ret = file.setShort((short)1150, shunt.SizingMode);
-                ret = file.setStr((short)1525, shunt.QmodelId);
-                ret = file.setStr((short)1507, shunt.QModelParams);
-                ret = file.setStr((short)1505, shunt.ProductID);
-                ret = file.setStr((short)1503, shunt.Manufacturer);
-                ret = file.setStr((short)1512, shunt.MarketArea);
-                ret = file.setStr((short)8529, shunt.QpdWebLink);
-                ret = file.setStr((short)9552, shunt.DescriptionGBR);
-                ret = file.setStr((short)9551, shunt.DescriptionSWE);
+                ret &= file.createRec(5591880u, shunt.ProductID);
+                ret &= file.setShort((short)1150, shunt.SizingMode);
+                ret &= file.setStr((short)1525, shunt.QmodelId);
+                ret &= file.setStr((short)1507, shunt.QModelParams);
+                ret &= file.setStr((short)1505, shunt.ProductID);
+                ret &= file.setStr((short)1503, shunt.Manufacturer);
+                ret &= file.setStr((short)1512, shunt.MarketArea);
+                ret &= file.setStr((short)8529, shunt.QpdWebLink);
+                ret &= file.setStr((short)9552, shunt.DescriptionGBR);
+                ret &= file.setStr((short)9551, shunt.DescriptionSWE);
                 SetRecordSubTypeCodes(shunt, ref file);
 
                 var d = shunt.CreateQModelParamsDictionary();
@@ -119,7 +119,7 @@ namespace Galbenix.BusinessLogic
                     subItemId = 201
                 };
                 file.setStructArray((short)1695, (Array)pci);
-                ret = file.saveRec();
+                ret &= file.saveRec();
 
                 if (!String.IsNullOrEmpty(shunt.QModelData))
                 {
@@ -127,9 +127,9 @@ namespace Galbenix.BusinessLogic
                     // and decoded from Base64.
                     using (MemoryStream ms = new MemoryStream(Convert.FromBase64String(shunt.QModelData)))
                     {
-                        ret = file.createRec(4476241u, shunt.QmodelId);
+                        ret &= file.createRec(4476241u, shunt.QmodelId);
                         file.setAttachment(ms);
-                        ret = file.saveRec();
+                        ret &= file.saveRec();
                     }
                 }
                 file.closeDatabase();
@@ -137,6 +137,7 @@ namespace Galbenix.BusinessLogic
             }
             catch (Exception e)
             {
+                file.closeDatabase();
                 // Every failure, including a failure to open, is reduced to this single message
                 // and the cause is discarded.
                 throw new Exception("Cannot generate QPD database.");

@@ -4,6 +4,7 @@ using Galbenix.Utils;
 
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 using System.Text;
@@ -88,9 +89,9 @@ namespace Galbenix.BusinessLogic
 
                         if (parttypename == "Pipe/supply" || parttypename.Contains("Open end"))
                         {
-                            // FindIndex never returns an empty string, so this branch runs even
-                            // when the system is not in the list (-1).
-                            if (!String.IsNullOrEmpty(syscount))
+                            // FindIndex gives -1 when the system is not in the list, and the
+                            // pipe is then refused.
+                            if (syscount != "-1")
                             {
                                 try
                                 {
@@ -141,14 +142,14 @@ namespace Galbenix.BusinessLogic
                         {
                             calcparams.Flow = data.magiComUtils.GetPartAttribute<string>(handle, "/part/qv_sizingflow/ls");
                             // Secondary drop equals the supply total minus the return total
-                            // pressure, kept as invariant-free decimal text.
+                            // pressure, kept as invariant decimal text.
                             calcparams.PressureDrop = 
-                                (TotalPressureDrop-data.magiComUtils.GetPartAttribute<decimal>(handle,"/part/ptot_sizingflow/pa")).ToString();
+                                (TotalPressureDrop-data.magiComUtils.GetPartAttribute<decimal>(handle,"/part/ptot_sizingflow/pa")).ToString(CultureInfo.InvariantCulture);
                             string partid = data.magiComUtils.GetPartAttribute<string>(handle, "/part/system/id");
                             string syscount = data.MCSystems.FindIndex(m => m.ID == partid).ToString();
-                            // Always true for the same reason as on the supply side, so the return
-                            // temperature is read even for index -1.
-                            if (!String.IsNullOrEmpty(syscount))
+                            // As on the supply side, the return temperature is read only for a
+                            // listed system.
+                            if (syscount != "-1")
                             {
                                 calcparams.SecondaryTempReturn =
                                     data.magiComUtils.GetPartAttribute<string>
@@ -301,9 +302,9 @@ namespace Galbenix.BusinessLogic
                             foreach (Shunt pr2Shunt in selectedPr2ShuntsWithoutMainPump)
                             {
                                 if (primarySystemsInAllSelectedShunts.ContainsKey(pr2Shunt.MCPrimarySystemID))
-                                    primarySystemsInAllSelectedShunts[pr2Shunt.MCPrimarySystemID] = primarySystemsInAllSelectedShunts[pr2Shunt.MCPrimarySystemID] + double.Parse(pr2Shunt.PrimaryDp);
+                                    primarySystemsInAllSelectedShunts[pr2Shunt.MCPrimarySystemID] = primarySystemsInAllSelectedShunts[pr2Shunt.MCPrimarySystemID] + double.Parse(pr2Shunt.PrimaryDp, CultureInfo.InvariantCulture);
                                 else
-                                    primarySystemsInAllSelectedShunts.Add(pr2Shunt.MCPrimarySystemID, double.Parse(pr2Shunt.PrimaryDp));
+                                    primarySystemsInAllSelectedShunts.Add(pr2Shunt.MCPrimarySystemID, double.Parse(pr2Shunt.PrimaryDp, CultureInfo.InvariantCulture));
                             }
 
                             // Each shunt gets the measured primary drop minus the sum for its
@@ -312,7 +313,7 @@ namespace Galbenix.BusinessLogic
                             foreach (Shunt shuntToUpdateWithAvailablePrimaryPressureDropInfo in selectedPr2ShuntsWithoutMainPump)
                             {
                                 shuntToUpdateWithAvailablePrimaryPressureDropInfo.PrimaryDp = (primaryCircuit.PressureDrop
-                                                                                              - primarySystemsInAllSelectedShunts[shuntToUpdateWithAvailablePrimaryPressureDropInfo.MCPrimarySystemID]).ToString();
+                                                                                              - primarySystemsInAllSelectedShunts[shuntToUpdateWithAvailablePrimaryPressureDropInfo.MCPrimarySystemID]).ToString(CultureInfo.InvariantCulture);
                             }
                             break;
                     }
