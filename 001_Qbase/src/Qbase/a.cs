@@ -4,171 +4,170 @@ using TorviLix;
 
 internal partial class Module1
 {
-internal static unsafe void fat(CQpdFittingSize* a, CQpd.partClassId pcId)
+internal static unsafe void SetFittingSizePartClass(CQpdFittingSize* a, CQpd.partClassId pcId)
 {
 *(int*)a = (int)pcId;
 }
-internal static unsafe CQpdFittingSize* fbn(CQpdFittingSizeArray* a, int i)
+internal static unsafe CQpdFittingSize* GetFittingSize(CQpdFittingSizeArray* a, int i)
 {
 return (CQpdFittingSize*)gdb((CObjArray*)a, i);
 }
 [return: MarshalAs(UnmanagedType.U1)]
-internal static unsafe bool fbo(CQpdFittingSizeArray* a, CQpdFittingSize* fs)
+internal static unsafe bool AddFittingSize(CQpdFittingSizeArray* a, CQpdFittingSize* fs)
 {
 return gdc((CObjArray*)a, (void*)fs);
 }
-internal static unsafe void fbo(CQpdFittingSizeArray* a, CQpdFittingSizeArray* fsa)
+internal static unsafe void AddFittingSize(CQpdFittingSizeArray* a, CQpdFittingSizeArray* fsa)
 {
 gdc((CObjArray*)a, (CObjArray*)fsa);
 }
-internal static unsafe CQpdFittingSizeArray* fbp(CQpdFittingSizeArray* a, CQpdFittingSizeArray* b)
+internal static unsafe CQpdFittingSizeArray* AssignFittingSizeArray(CQpdFittingSizeArray* a, CQpdFittingSizeArray* b)
 {
 // Returns a so that calls can be chained. The contents of b are only passed to gcz, never freed
 // here.
 gcz((CObjArray*)a, (CObjArray*)b);
 return a;
 }
-internal static unsafe int fbq(CQpdDuctSeries* a)
+internal static unsafe int DuctSeriesId(CQpdDuctSeries* a)
 {
 return *(int*)a;
 }
-internal static unsafe void fbr(CQpdDuctSeries* a, int id)
+internal static unsafe void SetDuctSeriesId(CQpdDuctSeries* a, int id)
 {
 *(int*)a = id;
 }
-internal static unsafe CQpdDuctSeries* fcw(CQpdDuctSeriesArray* a, int i)
+internal static unsafe CQpdDuctSeries* GetDuctSeries(CQpdDuctSeriesArray* a, int i)
 {
 return (CQpdDuctSeries*)gdb((CObjArray*)a, i);
 }
 [return: MarshalAs(UnmanagedType.U1)]
-internal static unsafe bool fcx(CQpdDuctSeriesArray* a, CQpdDuctSeries* ds)
+internal static unsafe bool AddDuctSeries(CQpdDuctSeriesArray* a, CQpdDuctSeries* ds)
 {
 return gdc((CObjArray*)a, (void*)ds);
 }
-internal static unsafe void fcx(CQpdDuctSeriesArray* a, CQpdDuctSeriesArray* sa)
+internal static unsafe void AddDuctSeries(CQpdDuctSeriesArray* a, CQpdDuctSeriesArray* sa)
 {
 gdc((CObjArray*)a, (CObjArray*)sa);
 }
-internal static unsafe CQpdDuctSeries* fdb(CQpdDuctSeriesArray* a, char* seriesId)
+internal static unsafe CQpdDuctSeries* FindDuctSeries(CQpdDuctSeriesArray* a, char* seriesId)
 {
 return (CQpdDuctSeries*)gdi((CObjArray*)a, seriesId);
 }
-internal static unsafe CQpdDuctSeriesArray* fdc(CQpdDuctSeriesArray* a, CQpdDuctSeriesArray* b)
+internal static unsafe CQpdDuctSeriesArray* AssignDuctSeriesArray(CQpdDuctSeriesArray* a, CQpdDuctSeriesArray* b)
 {
 gcz((CObjArray*)a, (CObjArray*)b);
 return a;
 }
-internal static unsafe short fde(CQpdInsuMaxSize* a)
+internal static unsafe short InsuWmax(CQpdInsuMaxSize* a)
 {
 return *(short*)a;
 }
-internal static unsafe void fdf(CQpdInsuMaxSize* a, short wmax)
+internal static unsafe void SetInsuWmax(CQpdInsuMaxSize* a, short wmax)
 {
 *(short*)a = wmax;
 }
-internal static unsafe CQpdInsuMaxSize* fdm(CQpdInsuMaxSizeArray* a, int i)
+internal static unsafe CQpdInsuMaxSize* GetInsuMaxSize(CQpdInsuMaxSizeArray* a, int i)
 {
 return (CQpdInsuMaxSize*)gdb((CObjArray*)a, i);
 }
 [return: MarshalAs(UnmanagedType.U1)]
-internal static unsafe bool fdn(CQpdInsuMaxSizeArray* a, CQpdInsuMaxSize* ms)
+internal static unsafe bool AddInsuMaxSize(CQpdInsuMaxSizeArray* a, CQpdInsuMaxSize* ms)
 {
 return gdc((CObjArray*)a, (void*)ms);
 }
-internal static unsafe void fdn(CQpdInsuMaxSizeArray* a, CQpdInsuMaxSizeArray* ma)
+internal static unsafe void AddInsuMaxSize(CQpdInsuMaxSizeArray* a, CQpdInsuMaxSizeArray* ma)
 {
 gdc((CObjArray*)a, (CObjArray*)ma);
 }
-internal static unsafe void fdo(CQpdInsuMaxSizeArray* a)
+internal static unsafe void ClearInsuMaxSizes(CQpdInsuMaxSizeArray* a)
 {
 gcv((CBinArray*)a);
 }
-internal static unsafe int fdq(CQpdInsuSeries* a)
+internal static unsafe int InsuSeriesId(CQpdInsuSeries* a)
 {
 return *(int*)a;
 }
-internal static unsafe void fdr(CQpdInsuSeries* a, int id)
+internal static unsafe void SetInsuSeriesId(CQpdInsuSeries* a, int id)
 {
 *(int*)a = id;
 }
-internal static unsafe CQpdInsuSeries* feb(CQpdInsuSeriesArray* a, int i)
+internal static unsafe CQpdInsuSeries* GetInsuSeries(CQpdInsuSeriesArray* a, int i)
 {
 return (CQpdInsuSeries*)gdb((CObjArray*)a, i);
 }
 [return: MarshalAs(UnmanagedType.U1)]
-internal static unsafe bool fec(CQpdInsuSeriesArray* a, CQpdInsuSeries* @is)
+internal static unsafe bool AddInsuSeries(CQpdInsuSeriesArray* a, CQpdInsuSeries* @is)
 {
 return gdc((CObjArray*)a, (void*)@is);
 }
-internal static unsafe void fec(CQpdInsuSeriesArray* a, CQpdInsuSeriesArray* ia)
+internal static unsafe void AddInsuSeries(CQpdInsuSeriesArray* a, CQpdInsuSeriesArray* ia)
 {
 gdc((CObjArray*)a, (CObjArray*)ia);
 }
-internal static unsafe CQpdInsuSeries* feg(CQpdInsuSeriesArray* a, char* userCode)
+internal static unsafe CQpdInsuSeries* FindInsuSeries(CQpdInsuSeriesArray* a, char* userCode)
 {
 return (CQpdInsuSeries*)gdi((CObjArray*)a, userCode);
 }
-internal static unsafe CQpdInsuSeriesArray* feh(CQpdInsuSeriesArray* a, CQpdInsuSeriesArray* b)
+internal static unsafe CQpdInsuSeriesArray* AssignInsuSeriesArray(CQpdInsuSeriesArray* a, CQpdInsuSeriesArray* b)
 {
 gcz((CObjArray*)a, (CObjArray*)b);
 return a;
 }
-internal static unsafe float fel(CQpdPipeSeriesSize* a)
+internal static unsafe float PipeSeriesSizeValue(CQpdPipeSeriesSize* a)
 {
 // The native size value is the float stored at offset 0.
-float t = *(float*)a;
-return t;
+return *(float*)a;
 }
-internal static unsafe CQpdPipeSeriesSize* fer(CQpdPipeSeriesSizeArray* a, int i)
+internal static unsafe CQpdPipeSeriesSize* GetPipeSeriesSize(CQpdPipeSeriesSizeArray* a, int i)
 {
 return (CQpdPipeSeriesSize*)gdb((CObjArray*)a, i);
 }
 [return: MarshalAs(UnmanagedType.U1)]
-internal static unsafe bool fes(CQpdPipeSeriesSizeArray* a, CQpdPipeSeriesSize* ps)
+internal static unsafe bool AddPipeSeriesSize(CQpdPipeSeriesSizeArray* a, CQpdPipeSeriesSize* ps)
 {
 return gdc((CObjArray*)a, (void*)ps);
 }
-internal static unsafe void fes(CQpdPipeSeriesSizeArray* a, CQpdPipeSeriesSizeArray* psa)
+internal static unsafe void AddPipeSeriesSize(CQpdPipeSeriesSizeArray* a, CQpdPipeSeriesSizeArray* psa)
 {
 gdc((CObjArray*)a, (CObjArray*)psa);
 }
-internal static unsafe void fet(CQpdPipeSeriesSizeArray* a)
+internal static unsafe void ClearPipeSeriesSizes(CQpdPipeSeriesSizeArray* a)
 {
 gcv((CBinArray*)a);
 }
-internal static unsafe int fev(CQpdPipeSeries* a)
+internal static unsafe int PipeSeriesId(CQpdPipeSeries* a)
 {
 return *(int*)a;
 }
-internal static unsafe void few(CQpdPipeSeries* a, int id)
+internal static unsafe void SetPipeSeriesId(CQpdPipeSeries* a, int id)
 {
 *(int*)a = id;
 }
-internal static unsafe CQpdPipeSeries* fgf(CQpdPipeSeriesArray* a, int i)
+internal static unsafe CQpdPipeSeries* GetPipeSeries(CQpdPipeSeriesArray* a, int i)
 {
 return (CQpdPipeSeries*)gdb((CObjArray*)a, i);
 }
 [return: MarshalAs(UnmanagedType.U1)]
-internal static unsafe bool fgg(CQpdPipeSeriesArray* a, CQpdPipeSeries* ps)
+internal static unsafe bool AddPipeSeries(CQpdPipeSeriesArray* a, CQpdPipeSeries* ps)
 {
 return gdc((CObjArray*)a, (void*)ps);
 }
-internal static unsafe void fgg(CQpdPipeSeriesArray* a, CQpdPipeSeriesArray* sa)
+internal static unsafe void AddPipeSeries(CQpdPipeSeriesArray* a, CQpdPipeSeriesArray* sa)
 {
 gdc((CObjArray*)a, (CObjArray*)sa);
 }
-internal static unsafe CQpdPipeSeries* fgk(CQpdPipeSeriesArray* a, char* seriesId)
+internal static unsafe CQpdPipeSeries* FindPipeSeries(CQpdPipeSeriesArray* a, char* seriesId)
 {
 return (CQpdPipeSeries*)gdi((CObjArray*)a, seriesId);
 }
 /// <summary>
 /// This overload looks up by integer id, while the char* overload above looks up by string.
 /// </summary>
-internal static unsafe CQpdPipeSeries* fgk(CQpdPipeSeriesArray* a, int hardId)
+internal static unsafe CQpdPipeSeries* FindPipeSeries(CQpdPipeSeriesArray* a, int hardId)
 {
 return (CQpdPipeSeries*)gdg((CObjArray*)a, hardId);
 }
-internal static unsafe CQpdPipeSeriesArray* fgl(CQpdPipeSeriesArray* a, CQpdPipeSeriesArray* b)
+internal static unsafe CQpdPipeSeriesArray* AssignPipeSeriesArray(CQpdPipeSeriesArray* a, CQpdPipeSeriesArray* b)
 {
 gcz((CObjArray*)a, (CObjArray*)b);
 return a;
@@ -177,46 +176,46 @@ internal static unsafe short fgu(CQpdDuctManifold* a)
 {
 return 1;
 }
-internal static unsafe int fha(CQpdVariableSetItem* a)
+internal static unsafe int VariableSetItemId(CQpdVariableSetItem* a)
 {
 return *(int*)a;
 }
-internal static unsafe void fhb(CQpdVariableSetItem* a, int id)
+internal static unsafe void SetVariableSetItemId(CQpdVariableSetItem* a, int id)
 {
 *(int*)a = id;
 }
-internal static unsafe CQpdVariableSetItem* fhm(CQpdVariableSet* a, int i)
+internal static unsafe CQpdVariableSetItem* GetVariableSetItem(CQpdVariableSet* a, int i)
 {
 return (CQpdVariableSetItem*)gdb((CObjArray*)a, i);
 }
 [return: MarshalAs(UnmanagedType.U1)]
-internal static unsafe bool fhq(CQpdVariableSet* a, CQpdVariableSetItem* vsi)
+internal static unsafe bool AddVariableSetItem(CQpdVariableSet* a, CQpdVariableSetItem* vsi)
 {
 return gdc((CObjArray*)a, (void*)vsi);
 }
-internal static unsafe void fhq(CQpdVariableSet* a, CQpdVariableSet* vs)
+internal static unsafe void AddVariableSetItem(CQpdVariableSet* a, CQpdVariableSet* vs)
 {
 gdc((CObjArray*)a, (CObjArray*)vs);
 }
-internal static unsafe CQpdVariableSet* fhr(CQpdVariableSet* a, CQpdVariableSet* b)
+internal static unsafe CQpdVariableSet* AssignVariableSet(CQpdVariableSet* a, CQpdVariableSet* b)
 {
 gcz((CObjArray*)a, (CObjArray*)b);
 return a;
 }
-internal static unsafe CFileUpdateInfo* fhv(CFileUpdateInfoArray* a, int i)
+internal static unsafe CFileUpdateInfo* GetFileUpdateInfo(CFileUpdateInfoArray* a, int i)
 {
 return (CFileUpdateInfo*)gdb((CObjArray*)a, i);
 }
 [return: MarshalAs(UnmanagedType.U1)]
-internal static unsafe bool fhw(CFileUpdateInfoArray* a, CFileUpdateInfo* ui)
+internal static unsafe bool AddFileUpdateInfo(CFileUpdateInfoArray* a, CFileUpdateInfo* ui)
 {
 return gdc((CObjArray*)a, (void*)ui);
 }
-internal static unsafe void fhw(CFileUpdateInfoArray* a, CFileUpdateInfoArray* ua)
+internal static unsafe void AddFileUpdateInfo(CFileUpdateInfoArray* a, CFileUpdateInfoArray* ua)
 {
 gdc((CObjArray*)a, (CObjArray*)ua);
 }
-internal static unsafe void fhx(CFileUpdateInfoArray* a)
+internal static unsafe void ClearFileUpdateInfos(CFileUpdateInfoArray* a)
 {
 gcv((CBinArray*)a);
 }
@@ -248,28 +247,28 @@ internal static unsafe void fjv(CQpdAHUCalculator* a)
 {
 gdj((CQpdProductCalculator*)a);
 }
-internal static unsafe short fjy(CQpdProductSearchItem* a)
+internal static unsafe short ProductSearchItemTypeId(CQpdProductSearchItem* a)
 {
 return *(short*)a;
 }
-internal static unsafe void fjz(CQpdProductSearchItem* a, short typeId)
+internal static unsafe void SetProductSearchItemTypeId(CQpdProductSearchItem* a, short typeId)
 {
 *(short*)a = typeId;
 }
-internal static unsafe CQpdProductSearchItem* fko(CQpdProductSearchResults* a, int i)
+internal static unsafe CQpdProductSearchItem* GetProductSearchItem(CQpdProductSearchResults* a, int i)
 {
 return (CQpdProductSearchItem*)gdb((CObjArray*)a, i);
 }
 [return: MarshalAs(UnmanagedType.U1)]
-internal static unsafe bool fkp(CQpdProductSearchResults* a, CQpdProductSearchItem* si)
+internal static unsafe bool AddProductSearchItem(CQpdProductSearchResults* a, CQpdProductSearchItem* si)
 {
 return gdc((CObjArray*)a, (void*)si);
 }
-internal static unsafe void fkp(CQpdProductSearchResults* a, CQpdProductSearchResults* ra)
+internal static unsafe void AddProductSearchItem(CQpdProductSearchResults* a, CQpdProductSearchResults* ra)
 {
 gdc((CObjArray*)a, (CObjArray*)ra);
 }
-internal static unsafe CQpdProductSearchResults* fkq(CQpdProductSearchResults* a, CQpdProductSearchResults* b)
+internal static unsafe CQpdProductSearchResults* AssignProductSearchResults(CQpdProductSearchResults* a, CQpdProductSearchResults* b)
 {
 gcz((CObjArray*)a, (CObjArray*)b);
 return a;
@@ -282,16 +281,16 @@ internal static unsafe int goy(CQpdProductSearchFilterItem* a)
 {
 return *(int*)a;
 }
-internal static unsafe CQpdProductSearchFilterItem* fla(CQpdProductSearchFilterArray* a, int i)
+internal static unsafe CQpdProductSearchFilterItem* GetProductSearchFilterItem(CQpdProductSearchFilterArray* a, int i)
 {
 return (CQpdProductSearchFilterItem*)gdb((CObjArray*)a, i);
 }
 [return: MarshalAs(UnmanagedType.U1)]
-internal static unsafe bool flb(CQpdProductSearchFilterArray* a, CQpdProductSearchFilterItem* fi)
+internal static unsafe bool AddProductSearchFilterItem(CQpdProductSearchFilterArray* a, CQpdProductSearchFilterItem* fi)
 {
 return gdc((CObjArray*)a, (void*)fi);
 }
-internal static unsafe void flb(CQpdProductSearchFilterArray* a, CQpdProductSearchFilterArray* fa)
+internal static unsafe void AddProductSearchFilterItem(CQpdProductSearchFilterArray* a, CQpdProductSearchFilterArray* fa)
 {
 gdc((CObjArray*)a, (CObjArray*)fa);
 }
@@ -321,12 +320,12 @@ internal static unsafe int fmm(CQpdLwProfile* a)
 {
 return *(int*)a;
 }
-internal static unsafe CQpdExcludeItem* fmr(CQpdExcludeItemArray* a, int i)
+internal static unsafe CQpdExcludeItem* GetExcludeItem(CQpdExcludeItemArray* a, int i)
 {
 return (CQpdExcludeItem*)gdb((CObjArray*)a, i);
 }
 [return: MarshalAs(UnmanagedType.U1)]
-internal static unsafe bool fms(CQpdExcludeItemArray* a, CQpdExcludeItem* ex)
+internal static unsafe bool AddExcludeItem(CQpdExcludeItemArray* a, CQpdExcludeItem* ex)
 {
 return gdc((CObjArray*)a, (void*)ex);
 }
@@ -334,12 +333,12 @@ internal static unsafe int* fmt(CQpdGroup* a)
 {
 return (int*)a;
 }
-internal static unsafe CQpdGroup* fnh(CQpdGroupArray* a, int i)
+internal static unsafe CQpdGroup* GetGroup(CQpdGroupArray* a, int i)
 {
 return (CQpdGroup*)gdb((CObjArray*)a, i);
 }
 [return: MarshalAs(UnmanagedType.U1)]
-internal static unsafe bool fni(CQpdGroupArray* a, CQpdGroup* g)
+internal static unsafe bool AddGroup(CQpdGroupArray* a, CQpdGroup* g)
 {
 return gdc((CObjArray*)a, (void*)g);
 }
@@ -355,13 +354,13 @@ internal static unsafe char* fob(CThisModule* a)
 {
 return (char*)a;
 }
-internal static unsafe int foh(void* _Dest, sbyte* _Source)
+internal static unsafe int strcat_s(void* _Dest, sbyte* _Source)
 {
 // _Dest must point to at least 200 writable bytes. strcat_s returns nonzero and does not append
 // when the combined string plus its terminator exceeds 200.
 return strcat_s((sbyte*)_Dest, (ulong)200, _Source);
 }
-internal static unsafe int foi(void* _Dest, sbyte* _Source)
+internal static unsafe int strcpy_s(void* _Dest, sbyte* _Source)
 {
 // The same 200-byte limit applies. A source of 200 characters or more makes strcpy_s fail with a
 // nonzero result.
@@ -375,7 +374,7 @@ internal static float pow(float _X, float _Y)
 {
 return powf(_X, _Y);
 }
-internal static unsafe void fol(CQpdProductSearchResults* fromNodes, ref CProductSearchItem[] toNodes)
+internal static unsafe void ProductSearchResultsToManaged(CQpdProductSearchResults* fromNodes, ref CProductSearchItem[] toNodes)
 {
 // toNodes always ends up with exactly length elements. With 5 existing elements and length 3,
 // Array.Resize keeps the first 3, and fok then fills each one in place through ref.
@@ -393,13 +392,13 @@ if (0 < length)
 {
 do
 {
-fok(fko(fromNodes, i), ref toNodes[i]);
+fok(GetProductSearchItem(fromNodes, i), ref toNodes[i]);
 ++i;
 }
 while (i < length);
 }
 }
-internal static unsafe void foo(CInt16Array* natIds, ref unitId[] mngIds)
+internal static unsafe void Int16ArrayToUnitIds(CInt16Array* natIds, ref unitId[] mngIds)
 {
 // A length of zero or less always yields an empty array, never null, even when mngIds came in
 // null. Array.Resize allocates in that case.
