@@ -30,7 +30,7 @@ internal partial class Module1
                 {
                     // new string(char*) copies up to the first null character, so later changes to
                     // the native entry do not reach the managed string.
-                    strArr[i] = new string(frs(wszArr, i));
+                    strArr[i] = new string(WszArrayGetAt(wszArr, i));
                     i++;
                 }
                 while (i < length);
@@ -62,7 +62,7 @@ internal partial class Module1
                 do
                 {
                     ref short reference = ref ma[i];
-                    reference = frm(a, i);
+                    reference = Int16ArrayGetAt(a, i);
                     i++;
                 }
                 while (i < count);
@@ -71,19 +71,20 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// frl runs on the native array before anything is appended, then each value goes to frn in
-    /// index order. A null ma throws at ma.Length only after frl has already run.
+    /// Int16ArrayClear runs on the native array before anything is appended, then each value goes
+    /// to Int16ArrayAdd in index order. A null ma throws at ma.Length only after Int16ArrayClear has
+    /// already run.
     /// </summary>
     internal static unsafe void ManagedToInt16Array(CInt16Array* a, short[] ma)
     {
         int i;
-        frl(a);
+        Int16ArrayClear(a);
         i = 0;
         if (0 < ma.Length)
         {
             do
             {
-                frn(a, ma[i]);
+                Int16ArrayAdd(a, ma[i]);
                 i++;
             }
             while (i < ma.Length);
@@ -111,7 +112,7 @@ internal partial class Module1
                 do
                 {
                     ref int reference = ref ma[i];
-                    reference = frj(a, i);
+                    reference = Int32ArrayGetAt(a, i);
                     i++;
                 }
                 while (i < count);
@@ -122,13 +123,13 @@ internal partial class Module1
     internal static unsafe void ManagedToInt32Array(CInt32Array* a, int[] ma)
     {
         int i;
-        fri(a);
+        Int32ArrayClear(a);
         i = 0;
         if (0 < ma.Length)
         {
             do
             {
-                frk(a, ma[i]);
+                Int32ArrayAdd(a, ma[i]);
                 i++;
             }
             while (i < ma.Length);
@@ -156,7 +157,7 @@ internal partial class Module1
                 do
                 {
                     ref float reference = ref ma[i];
-                    reference = frg(a, i);
+                    reference = FloatArrayGetAt(a, i);
                     i++;
                 }
                 while (i < count);
@@ -167,13 +168,13 @@ internal partial class Module1
     internal static unsafe void ManagedToFloatArray(CFloatArray* a, float[] ma)
     {
         int i;
-        frf(a);
+        FloatArrayClear(a);
         i = 0;
         if (0 < ma.Length)
         {
             do
             {
-                frh(a, ma[i]);
+                FloatArrayAdd(a, ma[i]);
                 i++;
             }
             while (i < ma.Length);
@@ -201,7 +202,7 @@ internal partial class Module1
                 do
                 {
                     ref double reference = ref ma[i];
-                    reference = frd(a, i);
+                    reference = DoubleArrayGetAt(a, i);
                     i++;
                 }
                 while (i < count);
@@ -212,13 +213,13 @@ internal partial class Module1
     internal static unsafe void ManagedToDoubleArray(CDoubleArray* a, double[] ma)
     {
         int i;
-        frc(a);
+        DoubleArrayClear(a);
         i = 0;
         if (0 < ma.Length)
         {
             do
             {
-                fre(a, ma[i]);
+                DoubleArrayAdd(a, ma[i]);
                 i++;
             }
             while (i < ma.Length);
@@ -254,9 +255,9 @@ internal partial class Module1
     /// </summary>
     internal static unsafe int VariableSetCount(CQbVariableSet* a) => *(short*)a;
 
-    internal static unsafe sbyte* strstr(sbyte* _Str, sbyte* _SubStr) => gnz(_Str, _SubStr);
+    internal static unsafe sbyte* strstr(sbyte* _Str, sbyte* _SubStr) => CrtStrstr(_Str, _SubStr);
 
-    internal static unsafe char* wcsstr(char* _Str, char* _SubStr) => goa(_Str, _SubStr);
+    internal static unsafe char* wcsstr(char* _Str, char* _SubStr) => CrtWcsstr(_Str, _SubStr);
 
     internal static unsafe long SendMessage(HWND__* hWnd, uint Msg, ulong wParam, long lParam) => SendMessageW(hWnd, Msg, wParam, lParam);
 
@@ -449,8 +450,8 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// This mirrors a C++ new-expression: 24 bytes come from GdipAlloc and edw constructs the
-    /// Bitmap in them. If GdipAlloc returns null, edw is skipped and null is returned. If edw
+    /// This mirrors a C++ new-expression: 24 bytes come from GdipAlloc and InitBitmap constructs the
+    /// Bitmap in them. If GdipAlloc returns null, InitBitmap is skipped and null is returned. If InitBitmap
     /// throws, the block goes to FreeGdiplusMemory so it does not leak.
     /// </summary>
     internal static unsafe Gdiplus.Bitmap* CreateBitmapFromStream(IStream* stream, int useEmbeddedColorManagement)
@@ -460,8 +461,8 @@ internal partial class Module1
         Gdiplus.Bitmap* result;
         try
         {
-            result = bitmap != null ? edw(bitmap, stream, useEmbeddedColorManagement) : null;
-            // flag is set only after edw returns, so the finally block frees memory only on the
+            result = bitmap != null ? InitBitmap(bitmap, stream, useEmbeddedColorManagement) : null;
+            // flag is set only after InitBitmap returns, so the finally block frees memory only on the
             // exception path.
             flag = true;
         }
@@ -514,14 +515,15 @@ internal partial class Module1
     /// layout AreaBorder relies on.
     /// </summary>
     [return: global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)]
-    internal static unsafe bool SetAreaBorder(CGmVertexRingArea* a, CGmVertexRing* borderVr) => gcc((CGmVertexRing*)a, borderVr);
+    internal static unsafe bool SetAreaBorder(CGmVertexRingArea* a, CGmVertexRing* borderVr) => VertexRingCopy((CGmVertexRing*)a, borderVr);
 
     /// <summary>
-    /// The last index is the count at offset 0 minus one, so on an empty array gca receives -1.
+    /// The last index is the count at offset 0 minus one, so on an empty array
+    /// EdgeFragmentArrayRemoveAt receives -1.
     /// </summary>
     internal static unsafe void RemoveLastEdgeFragment(CGmEdgeFragmentArray* a)
     {
-        gca(a, *(int*)a - 1);
+        EdgeFragmentArrayRemoveAt(a, *(int*)a - 1);
     }
 
     internal static unsafe CGmVertexRing* AreaBorder(CGmVertexRingArea* a) => (CGmVertexRing*)a;
@@ -623,11 +625,11 @@ internal partial class Module1
 
     internal static unsafe gd* InitCurvePicpointArray(gd* a)
     {
-        gck((CGwArray*)a, 110);
+        GwArrayInit((CGwArray*)a, 110);
         return a;
     }
 
-    internal static unsafe int SetCurvePicpointAt(gd* a, int i, qm_curve_picpoint* pItem) => gcl((CGwArray*)a, i, pItem);
+    internal static unsafe int SetCurvePicpointAt(gd* a, int i, qm_curve_picpoint* pItem) => GwArraySetAt((CGwArray*)a, i, pItem);
 
     /// <summary>
     /// Appends a new node built from addItem, not addItem itself, to the tail of the list at
@@ -638,14 +640,14 @@ internal partial class Module1
     [return: global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)]
     internal static unsafe bool AppendCoordSystem(CQmrCoordSystem** firstItem, CQmrCoordSystem* addItem)
     {
-        // Allocation follows C++ new semantics. epl runs only on non-null memory, and if it
+        // Allocation follows C++ new semantics. InitCoordSystem runs only on non-null memory, and if it
         // throws, the finally block deletes the raw memory before the exception propagates.
         CQmrCoordSystem* memory = (CQmrCoordSystem*)@new(139uL);
         bool flag = false;
         CQmrCoordSystem* ptr;
         try
         {
-            ptr = memory != null ? epl(memory) : null;
+            ptr = memory != null ? InitCoordSystem(memory) : null;
             flag = true;
         }
         finally
@@ -657,9 +659,9 @@ internal partial class Module1
         }
         if (ptr != null)
         {
-            // The link field is cleared after epm, so the new node always ends the list whatever
-            // epm leaves at offset 0.
-            epm(ptr, addItem);
+            // The link field is cleared after CopyCoordSystem, so the new node always ends the list whatever
+            // CopyCoordSystem leaves at offset 0.
+            CopyCoordSystem(ptr, addItem);
             *(CQmrCoordSystem**)ptr = null;
             // An empty list takes the node as its head. Otherwise the loop follows next pointers
             // to the tail.
@@ -682,8 +684,8 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// This follows the same pattern as AppendCoordSystem, with a 92-byte node built by eqe and
-    /// filled by eqf.
+    /// This follows the same pattern as AppendCoordSystem, with a 92-byte node built by InitDsgPlane and
+    /// filled by CopyDsgPlane.
     /// </summary>
     [return: global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)]
     internal static unsafe bool AppendDsgPlane(CQmrDsgPlane** firstItem, CQmrDsgPlane* addItem)
@@ -693,7 +695,7 @@ internal partial class Module1
         CQmrDsgPlane* ptr;
         try
         {
-            ptr = memory != null ? eqe(memory) : null;
+            ptr = memory != null ? InitDsgPlane(memory) : null;
             flag = true;
         }
         finally
@@ -705,7 +707,7 @@ internal partial class Module1
         }
         if (ptr != null)
         {
-            eqf(ptr, addItem);
+            CopyDsgPlane(ptr, addItem);
             *(CQmrDsgPlane**)ptr = null;
             if (*firstItem != null)
             {
@@ -726,8 +728,8 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// This follows the same pattern as AppendCoordSystem, with a 90-byte node built by gco and
-    /// filled by gcq.
+    /// This follows the same pattern as AppendCoordSystem, with a 90-byte node built by InitProfileCurve and
+    /// filled by CopyProfileCurve.
     /// </summary>
     [return: global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)]
     internal static unsafe bool AppendProfileCurve(CQmrProfileCurve** firstItem, CQmrProfileCurve* addItem)
@@ -737,7 +739,7 @@ internal partial class Module1
         CQmrProfileCurve* ptr;
         try
         {
-            ptr = memory != null ? gco(memory) : null;
+            ptr = memory != null ? InitProfileCurve(memory) : null;
             flag = true;
         }
         finally
@@ -749,7 +751,7 @@ internal partial class Module1
         }
         if (ptr != null)
         {
-            gcq(ptr, addItem);
+            CopyProfileCurve(ptr, addItem);
             *(CQmrProfileCurve**)ptr = null;
             if (*firstItem != null)
             {
@@ -770,8 +772,8 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// This follows the same pattern as AppendCoordSystem, with a 157-byte node built by esx and
-    /// filled by esy.
+    /// This follows the same pattern as AppendCoordSystem, with a 157-byte node built by InitSolid and
+    /// filled by CopySolid.
     /// </summary>
     [return: global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)]
     internal static unsafe bool AppendSolid(CQmrSolid** firstItem, CQmrSolid* addItem)
@@ -781,7 +783,7 @@ internal partial class Module1
         CQmrSolid* ptr;
         try
         {
-            ptr = memory != null ? esx(memory) : null;
+            ptr = memory != null ? InitSolid(memory) : null;
             flag = true;
         }
         finally
@@ -793,7 +795,7 @@ internal partial class Module1
         }
         if (ptr != null)
         {
-            esy(ptr, addItem);
+            CopySolid(ptr, addItem);
             *(CQmrSolid**)ptr = null;
             if (*firstItem != null)
             {
@@ -814,8 +816,8 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// This follows the same pattern as AppendCoordSystem, with a 144-byte node built by euc and
-    /// filled by eud.
+    /// This follows the same pattern as AppendCoordSystem, with a 144-byte node built by
+    /// InitConnectionPoint and filled by CopyConnectionPoint.
     /// </summary>
     [return: global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)]
     internal static unsafe bool AppendConnectionPoint(CQmrConnectionPoint** firstItem, CQmrConnectionPoint* addItem)
@@ -825,7 +827,7 @@ internal partial class Module1
         CQmrConnectionPoint* ptr;
         try
         {
-            ptr = memory != null ? euc(memory) : null;
+            ptr = memory != null ? InitConnectionPoint(memory) : null;
             flag = true;
         }
         finally
@@ -837,7 +839,7 @@ internal partial class Module1
         }
         if (ptr != null)
         {
-            eud(ptr, addItem);
+            CopyConnectionPoint(ptr, addItem);
             *(CQmrConnectionPoint**)ptr = null;
             if (*firstItem != null)
             {
@@ -857,21 +859,21 @@ internal partial class Module1
         return false;
     }
 
-    internal static unsafe int AddCurvePicpoint(gd* a, qm_curve_picpoint* pItem) => gcr((CGwArray*)a, pItem);
+    internal static unsafe int AddCurvePicpoint(gd* a, qm_curve_picpoint* pItem) => GwArrayAdd((CGwArray*)a, pItem);
 
-    internal static unsafe int InsertCurvePicpointAt(gd* a, int i, qm_curve_picpoint* pItem) => gcs((CGwArray*)a, i, pItem);
+    internal static unsafe int InsertCurvePicpointAt(gd* a, int i, qm_curve_picpoint* pItem) => GwArrayInsertAt((CGwArray*)a, i, pItem);
 
-    internal static unsafe qm_curve_picpoint* GetCurvePicpoint(gd* a, int i) => (qm_curve_picpoint*)gct((CGwArray*)a, i);
+    internal static unsafe qm_curve_picpoint* GetCurvePicpoint(gd* a, int i) => (qm_curve_picpoint*)GwArrayGetAt((CGwArray*)a, i);
 
     internal static unsafe gv* InitPlaneAdjustmentArray(gv* a)
     {
-        gck((CGwArray*)a, 18);
+        GwArrayInit((CGwArray*)a, 18);
         return a;
     }
 
-    internal static unsafe int AddPlaneAdjustment(gv* a, qm_plane_adjustment* pItem) => gcr((CGwArray*)a, pItem);
+    internal static unsafe int AddPlaneAdjustment(gv* a, qm_plane_adjustment* pItem) => GwArrayAdd((CGwArray*)a, pItem);
 
-    internal static unsafe qm_plane_adjustment* GetPlaneAdjustment(gv* a, int i) => (qm_plane_adjustment*)gct((CGwArray*)a, i);
+    internal static unsafe qm_plane_adjustment* GetPlaneAdjustment(gv* a, int i) => (qm_plane_adjustment*)GwArrayGetAt((CGwArray*)a, i);
 
     internal static unsafe short QpdType(CQpd* a) => *(short*)a;
 
@@ -879,35 +881,35 @@ internal partial class Module1
     /// Connection-type arrays are handled as 16-bit integer arrays, so each id is stored as a
     /// short.
     /// </summary>
-    internal static unsafe CQpd.connectionTypeId GetConnectionType(CQpdConnectionTypeArray* a, int i) => (CQpd.connectionTypeId)frm((CInt16Array*)a, i);
+    internal static unsafe CQpd.connectionTypeId GetConnectionType(CQpdConnectionTypeArray* a, int i) => (CQpd.connectionTypeId)Int16ArrayGetAt((CInt16Array*)a, i);
 
     internal static unsafe void AddConnectionType(CQpdConnectionTypeArray* a, CQpd.connectionTypeId ctId)
     {
         // The enum is narrowed to short, so an id outside the short range wraps.
-        frn((CInt16Array*)a, (short)(int)ctId);
+        Int16ArrayAdd((CInt16Array*)a, (short)(int)ctId);
     }
 
     internal static unsafe CQpdConnectionTypeArray* InitConnectionTypeArray(CQpdConnectionTypeArray* a)
     {
-        fsl((CInt16Array*)a);
+        Int16ArrayInit((CInt16Array*)a);
         return a;
     }
 
     internal static unsafe void FreeConnectionTypeArray(CQpdConnectionTypeArray* a)
     {
-        fsm((CInt16Array*)a);
+        Int16ArrayFree((CInt16Array*)a);
     }
 
     [global::System.Runtime.CompilerServices.SpecialName]
     internal static unsafe CQpdConnectionTypeArray* InitConnectionTypeArray(CQpdConnectionTypeArray* a, CQpdConnectionTypeArray* b)
     {
-        fsl((CInt16Array*)a, (CInt16Array*)b);
+        Int16ArrayInit((CInt16Array*)a, (CInt16Array*)b);
         return a;
     }
 
     internal static unsafe CQpdConnectionTypeArray* AssignConnectionTypeArray(CQpdConnectionTypeArray* a, CQpdConnectionTypeArray* b)
     {
-        gdl((CInt16Array*)a, (CInt16Array*)b);
+        Int16ArrayAssign((CInt16Array*)a, (CInt16Array*)b);
         return a;
     }
 
@@ -924,19 +926,19 @@ internal partial class Module1
         *(int*)a = id;
     }
 
-    internal static unsafe CPropertyValue* GetPropertyValue(CPropertyValueArray* a, int i) => (CPropertyValue*)gdb((CObjArray*)a, i);
+    internal static unsafe CPropertyValue* GetPropertyValue(CPropertyValueArray* a, int i) => (CPropertyValue*)ObjArrayGetAt((CObjArray*)a, i);
 
     [return: global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)]
-    internal static unsafe bool AddPropertyValue(CPropertyValueArray* a, CPropertyValue* pv) => gdc((CObjArray*)a, pv);
+    internal static unsafe bool AddPropertyValue(CPropertyValueArray* a, CPropertyValue* pv) => ObjArrayAdd((CObjArray*)a, pv);
 
     internal static unsafe void AddPropertyValue(CPropertyValueArray* a, CPropertyValueArray* pva)
     {
-        gdc((CObjArray*)a, (CObjArray*)pva);
+        ObjArrayAdd((CObjArray*)a, (CObjArray*)pva);
     }
 
     internal static unsafe CPropertyValueArray* AssignPropertyValueArray(CPropertyValueArray* a, CPropertyValueArray* b)
     {
-        gcz((CObjArray*)a, (CObjArray*)b);
+        ObjArrayAssign((CObjArray*)a, (CObjArray*)b);
         return a;
     }
 
@@ -985,34 +987,34 @@ internal partial class Module1
     [return: global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)]
     internal static unsafe bool IsDuctShapeOne(CQpdDuctSize* a) => *(short*)a == 1;
 
-    internal static unsafe CQpdDuctSize* GetDuctSize(CQpdDuctSizeArray* a, int i) => (CQpdDuctSize*)gdb((CObjArray*)a, i);
+    internal static unsafe CQpdDuctSize* GetDuctSize(CQpdDuctSizeArray* a, int i) => (CQpdDuctSize*)ObjArrayGetAt((CObjArray*)a, i);
 
     [return: global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)]
-    internal static unsafe bool AddDuctSize(CQpdDuctSizeArray* a, CQpdDuctSize* ds) => gdc((CObjArray*)a, ds);
+    internal static unsafe bool AddDuctSize(CQpdDuctSizeArray* a, CQpdDuctSize* ds) => ObjArrayAdd((CObjArray*)a, ds);
 
     internal static unsafe void AddDuctSize(CQpdDuctSizeArray* a, CQpdDuctSizeArray* dsa)
     {
-        gdc((CObjArray*)a, (CObjArray*)dsa);
+        ObjArrayAdd((CObjArray*)a, (CObjArray*)dsa);
     }
 
     internal static unsafe void ClearDuctSizes(CQpdDuctSizeArray* a)
     {
-        gcv((CBinArray*)a);
+        BinArrayClear((CBinArray*)a);
     }
 
-    internal static unsafe CQpdConnectionPort* GetConnectionPort(CQpdConnectionPortArray* a, int i) => (CQpdConnectionPort*)gdb((CObjArray*)a, i);
+    internal static unsafe CQpdConnectionPort* GetConnectionPort(CQpdConnectionPortArray* a, int i) => (CQpdConnectionPort*)ObjArrayGetAt((CObjArray*)a, i);
 
     [return: global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)]
-    internal static unsafe bool AddConnectionPort(CQpdConnectionPortArray* a, CQpdConnectionPort* cp) => gdc((CObjArray*)a, cp);
+    internal static unsafe bool AddConnectionPort(CQpdConnectionPortArray* a, CQpdConnectionPort* cp) => ObjArrayAdd((CObjArray*)a, cp);
 
     internal static unsafe void AddConnectionPort(CQpdConnectionPortArray* a, CQpdConnectionPortArray* cpa)
     {
-        gdc((CObjArray*)a, (CObjArray*)cpa);
+        ObjArrayAdd((CObjArray*)a, (CObjArray*)cpa);
     }
 
     internal static unsafe void ClearConnectionPorts(CQpdConnectionPortArray* a)
     {
-        gcv((CBinArray*)a);
+        BinArrayClear((CBinArray*)a);
     }
 
     internal static unsafe float PipeDiameter(CQpdPipeSize* a) => *(float*)a;
@@ -1022,66 +1024,66 @@ internal partial class Module1
         *(float*)a = d;
     }
 
-    internal static unsafe CQpdPipeSize* GetPipeSize(CQpdPipeSizeArray* a, int i) => (CQpdPipeSize*)gdb((CObjArray*)a, i);
+    internal static unsafe CQpdPipeSize* GetPipeSize(CQpdPipeSizeArray* a, int i) => (CQpdPipeSize*)ObjArrayGetAt((CObjArray*)a, i);
 
     [return: global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)]
-    internal static unsafe bool AddPipeSize(CQpdPipeSizeArray* a, CQpdPipeSize* ds) => gdc((CObjArray*)a, ds);
+    internal static unsafe bool AddPipeSize(CQpdPipeSizeArray* a, CQpdPipeSize* ds) => ObjArrayAdd((CObjArray*)a, ds);
 
     internal static unsafe void AddPipeSize(CQpdPipeSizeArray* a, CQpdPipeSizeArray* dsa)
     {
-        gdc((CObjArray*)a, (CObjArray*)dsa);
+        ObjArrayAdd((CObjArray*)a, (CObjArray*)dsa);
     }
 
     internal static unsafe void ClearPipeSizes(CQpdPipeSizeArray* a)
     {
-        gcv((CBinArray*)a);
+        BinArrayClear((CBinArray*)a);
     }
 
-    internal static unsafe sbyte* GetObjId(CQpdObjIdArray* a, int i) => (sbyte*)gdb((CObjArray*)a, i);
+    internal static unsafe sbyte* GetObjId(CQpdObjIdArray* a, int i) => (sbyte*)ObjArrayGetAt((CObjArray*)a, i);
 
     internal static unsafe void AddObjIds(CQpdObjIdArray* a, CQpdObjIdArray* ida)
     {
-        gdc((CObjArray*)a, (CObjArray*)ida);
+        ObjArrayAdd((CObjArray*)a, (CObjArray*)ida);
     }
 
     internal static unsafe void ClearObjIds(CQpdObjIdArray* a)
     {
-        gcv((CBinArray*)a);
+        BinArrayClear((CBinArray*)a);
     }
 
-    internal static unsafe char* ProductFamilyRefName(CQpdProductFamilyRef* a) => fse((CWsz*)a);
+    internal static unsafe char* ProductFamilyRefName(CQpdProductFamilyRef* a) => WszData((CWsz*)a);
 
-    internal static unsafe CQpdProductFamilyRef* GetProductFamilyRef(CQpdProductFamilyRefArray* a, int i) => (CQpdProductFamilyRef*)gdb((CObjArray*)a, i);
+    internal static unsafe CQpdProductFamilyRef* GetProductFamilyRef(CQpdProductFamilyRefArray* a, int i) => (CQpdProductFamilyRef*)ObjArrayGetAt((CObjArray*)a, i);
 
     [return: global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)]
-    internal static unsafe bool AddProductFamilyRef(CQpdProductFamilyRefArray* a, CQpdProductFamilyRef* fr) => gdc((CObjArray*)a, fr);
+    internal static unsafe bool AddProductFamilyRef(CQpdProductFamilyRefArray* a, CQpdProductFamilyRef* fr) => ObjArrayAdd((CObjArray*)a, fr);
 
     internal static unsafe void AddProductFamilyRef(CQpdProductFamilyRefArray* a, CQpdProductFamilyRefArray* ra)
     {
-        gdc((CObjArray*)a, (CObjArray*)ra);
+        ObjArrayAdd((CObjArray*)a, (CObjArray*)ra);
     }
 
     internal static unsafe CQpdProductFamilyRefArray* AssignProductFamilyRefArray(CQpdProductFamilyRefArray* a, CQpdProductFamilyRefArray* b)
     {
-        gcz((CObjArray*)a, (CObjArray*)b);
+        ObjArrayAssign((CObjArray*)a, (CObjArray*)b);
         return a;
     }
 
-    internal static unsafe char* ProductSizeRefName(CQpdProductSizeRef* a) => fse((CWsz*)a);
+    internal static unsafe char* ProductSizeRefName(CQpdProductSizeRef* a) => WszData((CWsz*)a);
 
-    internal static unsafe CQpdProductSizeRef* GetProductSizeRef(CQpdProductSizeRefArray* a, int i) => (CQpdProductSizeRef*)gdb((CObjArray*)a, i);
+    internal static unsafe CQpdProductSizeRef* GetProductSizeRef(CQpdProductSizeRefArray* a, int i) => (CQpdProductSizeRef*)ObjArrayGetAt((CObjArray*)a, i);
 
     [return: global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)]
-    internal static unsafe bool AddProductSizeRef(CQpdProductSizeRefArray* a, CQpdProductSizeRef* sr) => gdc((CObjArray*)a, sr);
+    internal static unsafe bool AddProductSizeRef(CQpdProductSizeRefArray* a, CQpdProductSizeRef* sr) => ObjArrayAdd((CObjArray*)a, sr);
 
     internal static unsafe void AddProductSizeRef(CQpdProductSizeRefArray* a, CQpdProductSizeRefArray* sa)
     {
-        gdc((CObjArray*)a, (CObjArray*)sa);
+        ObjArrayAdd((CObjArray*)a, (CObjArray*)sa);
     }
 
     internal static unsafe CQpdProductSizeRefArray* AssignProductSizeRefArray(CQpdProductSizeRefArray* a, CQpdProductSizeRefArray* b)
     {
-        gcz((CObjArray*)a, (CObjArray*)b);
+        ObjArrayAssign((CObjArray*)a, (CObjArray*)b);
         return a;
     }
 
@@ -1095,19 +1097,19 @@ internal partial class Module1
         *(int*)a = (int)pcId;
     }
 
-    internal static unsafe CQpdFitting* GetFitting(CQpdFittingArray* a, int i) => (CQpdFitting*)gdb((CObjArray*)a, i);
+    internal static unsafe CQpdFitting* GetFitting(CQpdFittingArray* a, int i) => (CQpdFitting*)ObjArrayGetAt((CObjArray*)a, i);
 
     [return: global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)]
-    internal static unsafe bool AddFitting(CQpdFittingArray* a, CQpdFitting* ft) => gdc((CObjArray*)a, ft);
+    internal static unsafe bool AddFitting(CQpdFittingArray* a, CQpdFitting* ft) => ObjArrayAdd((CObjArray*)a, ft);
 
     internal static unsafe void AddFitting(CQpdFittingArray* a, CQpdFittingArray* fa)
     {
-        gdc((CObjArray*)a, (CObjArray*)fa);
+        ObjArrayAdd((CObjArray*)a, (CObjArray*)fa);
     }
 
     internal static unsafe CQpdFittingArray* AssignFittingArray(CQpdFittingArray* a, CQpdFittingArray* b)
     {
-        gcz((CObjArray*)a, (CObjArray*)b);
+        ObjArrayAssign((CObjArray*)a, (CObjArray*)b);
         return a;
     }
 

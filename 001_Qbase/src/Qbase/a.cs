@@ -10,22 +10,22 @@ internal static unsafe void SetFittingSizePartClass(CQpdFittingSize* a, CQpd.par
 }
 internal static unsafe CQpdFittingSize* GetFittingSize(CQpdFittingSizeArray* a, int i)
 {
-return (CQpdFittingSize*)gdb((CObjArray*)a, i);
+return (CQpdFittingSize*)ObjArrayGetAt((CObjArray*)a, i);
 }
 [return: MarshalAs(UnmanagedType.U1)]
 internal static unsafe bool AddFittingSize(CQpdFittingSizeArray* a, CQpdFittingSize* fs)
 {
-return gdc((CObjArray*)a, (void*)fs);
+return ObjArrayAdd((CObjArray*)a, fs);
 }
 internal static unsafe void AddFittingSize(CQpdFittingSizeArray* a, CQpdFittingSizeArray* fsa)
 {
-gdc((CObjArray*)a, (CObjArray*)fsa);
+ObjArrayAdd((CObjArray*)a, (CObjArray*)fsa);
 }
 internal static unsafe CQpdFittingSizeArray* AssignFittingSizeArray(CQpdFittingSizeArray* a, CQpdFittingSizeArray* b)
 {
-// Returns a so that calls can be chained. The contents of b are only passed to gcz, never freed
+// Returns a so that calls can be chained. The contents of b are only passed to ObjArrayAssign, never freed
 // here.
-gcz((CObjArray*)a, (CObjArray*)b);
+ObjArrayAssign((CObjArray*)a, (CObjArray*)b);
 return a;
 }
 internal static unsafe int DuctSeriesId(CQpdDuctSeries* a)
@@ -38,24 +38,24 @@ internal static unsafe void SetDuctSeriesId(CQpdDuctSeries* a, int id)
 }
 internal static unsafe CQpdDuctSeries* GetDuctSeries(CQpdDuctSeriesArray* a, int i)
 {
-return (CQpdDuctSeries*)gdb((CObjArray*)a, i);
+return (CQpdDuctSeries*)ObjArrayGetAt((CObjArray*)a, i);
 }
 [return: MarshalAs(UnmanagedType.U1)]
 internal static unsafe bool AddDuctSeries(CQpdDuctSeriesArray* a, CQpdDuctSeries* ds)
 {
-return gdc((CObjArray*)a, (void*)ds);
+return ObjArrayAdd((CObjArray*)a, ds);
 }
 internal static unsafe void AddDuctSeries(CQpdDuctSeriesArray* a, CQpdDuctSeriesArray* sa)
 {
-gdc((CObjArray*)a, (CObjArray*)sa);
+ObjArrayAdd((CObjArray*)a, (CObjArray*)sa);
 }
 internal static unsafe CQpdDuctSeries* FindDuctSeries(CQpdDuctSeriesArray* a, char* seriesId)
 {
-return (CQpdDuctSeries*)gdi((CObjArray*)a, seriesId);
+return (CQpdDuctSeries*)ObjArrayFind((CObjArray*)a, seriesId);
 }
 internal static unsafe CQpdDuctSeriesArray* AssignDuctSeriesArray(CQpdDuctSeriesArray* a, CQpdDuctSeriesArray* b)
 {
-gcz((CObjArray*)a, (CObjArray*)b);
+ObjArrayAssign((CObjArray*)a, (CObjArray*)b);
 return a;
 }
 internal static unsafe short InsuWmax(CQpdInsuMaxSize* a)
@@ -68,20 +68,20 @@ internal static unsafe void SetInsuWmax(CQpdInsuMaxSize* a, short wmax)
 }
 internal static unsafe CQpdInsuMaxSize* GetInsuMaxSize(CQpdInsuMaxSizeArray* a, int i)
 {
-return (CQpdInsuMaxSize*)gdb((CObjArray*)a, i);
+return (CQpdInsuMaxSize*)ObjArrayGetAt((CObjArray*)a, i);
 }
 [return: MarshalAs(UnmanagedType.U1)]
 internal static unsafe bool AddInsuMaxSize(CQpdInsuMaxSizeArray* a, CQpdInsuMaxSize* ms)
 {
-return gdc((CObjArray*)a, (void*)ms);
+return ObjArrayAdd((CObjArray*)a, ms);
 }
 internal static unsafe void AddInsuMaxSize(CQpdInsuMaxSizeArray* a, CQpdInsuMaxSizeArray* ma)
 {
-gdc((CObjArray*)a, (CObjArray*)ma);
+ObjArrayAdd((CObjArray*)a, (CObjArray*)ma);
 }
 internal static unsafe void ClearInsuMaxSizes(CQpdInsuMaxSizeArray* a)
 {
-gcv((CBinArray*)a);
+BinArrayClear((CBinArray*)a);
 }
 internal static unsafe int InsuSeriesId(CQpdInsuSeries* a)
 {
@@ -93,24 +93,24 @@ internal static unsafe void SetInsuSeriesId(CQpdInsuSeries* a, int id)
 }
 internal static unsafe CQpdInsuSeries* GetInsuSeries(CQpdInsuSeriesArray* a, int i)
 {
-return (CQpdInsuSeries*)gdb((CObjArray*)a, i);
+return (CQpdInsuSeries*)ObjArrayGetAt((CObjArray*)a, i);
 }
 [return: MarshalAs(UnmanagedType.U1)]
 internal static unsafe bool AddInsuSeries(CQpdInsuSeriesArray* a, CQpdInsuSeries* @is)
 {
-return gdc((CObjArray*)a, (void*)@is);
+return ObjArrayAdd((CObjArray*)a, @is);
 }
 internal static unsafe void AddInsuSeries(CQpdInsuSeriesArray* a, CQpdInsuSeriesArray* ia)
 {
-gdc((CObjArray*)a, (CObjArray*)ia);
+ObjArrayAdd((CObjArray*)a, (CObjArray*)ia);
 }
 internal static unsafe CQpdInsuSeries* FindInsuSeries(CQpdInsuSeriesArray* a, char* userCode)
 {
-return (CQpdInsuSeries*)gdi((CObjArray*)a, userCode);
+return (CQpdInsuSeries*)ObjArrayFind((CObjArray*)a, userCode);
 }
 internal static unsafe CQpdInsuSeriesArray* AssignInsuSeriesArray(CQpdInsuSeriesArray* a, CQpdInsuSeriesArray* b)
 {
-gcz((CObjArray*)a, (CObjArray*)b);
+ObjArrayAssign((CObjArray*)a, (CObjArray*)b);
 return a;
 }
 internal static unsafe float PipeSeriesSizeValue(CQpdPipeSeriesSize* a)
@@ -120,20 +120,20 @@ return *(float*)a;
 }
 internal static unsafe CQpdPipeSeriesSize* GetPipeSeriesSize(CQpdPipeSeriesSizeArray* a, int i)
 {
-return (CQpdPipeSeriesSize*)gdb((CObjArray*)a, i);
+return (CQpdPipeSeriesSize*)ObjArrayGetAt((CObjArray*)a, i);
 }
 [return: MarshalAs(UnmanagedType.U1)]
 internal static unsafe bool AddPipeSeriesSize(CQpdPipeSeriesSizeArray* a, CQpdPipeSeriesSize* ps)
 {
-return gdc((CObjArray*)a, (void*)ps);
+return ObjArrayAdd((CObjArray*)a, ps);
 }
 internal static unsafe void AddPipeSeriesSize(CQpdPipeSeriesSizeArray* a, CQpdPipeSeriesSizeArray* psa)
 {
-gdc((CObjArray*)a, (CObjArray*)psa);
+ObjArrayAdd((CObjArray*)a, (CObjArray*)psa);
 }
 internal static unsafe void ClearPipeSeriesSizes(CQpdPipeSeriesSizeArray* a)
 {
-gcv((CBinArray*)a);
+BinArrayClear((CBinArray*)a);
 }
 internal static unsafe int PipeSeriesId(CQpdPipeSeries* a)
 {
@@ -145,31 +145,31 @@ internal static unsafe void SetPipeSeriesId(CQpdPipeSeries* a, int id)
 }
 internal static unsafe CQpdPipeSeries* GetPipeSeries(CQpdPipeSeriesArray* a, int i)
 {
-return (CQpdPipeSeries*)gdb((CObjArray*)a, i);
+return (CQpdPipeSeries*)ObjArrayGetAt((CObjArray*)a, i);
 }
 [return: MarshalAs(UnmanagedType.U1)]
 internal static unsafe bool AddPipeSeries(CQpdPipeSeriesArray* a, CQpdPipeSeries* ps)
 {
-return gdc((CObjArray*)a, (void*)ps);
+return ObjArrayAdd((CObjArray*)a, ps);
 }
 internal static unsafe void AddPipeSeries(CQpdPipeSeriesArray* a, CQpdPipeSeriesArray* sa)
 {
-gdc((CObjArray*)a, (CObjArray*)sa);
+ObjArrayAdd((CObjArray*)a, (CObjArray*)sa);
 }
 internal static unsafe CQpdPipeSeries* FindPipeSeries(CQpdPipeSeriesArray* a, char* seriesId)
 {
-return (CQpdPipeSeries*)gdi((CObjArray*)a, seriesId);
+return (CQpdPipeSeries*)ObjArrayFind((CObjArray*)a, seriesId);
 }
 /// <summary>
 /// This overload looks up by integer id, while the char* overload above looks up by string.
 /// </summary>
 internal static unsafe CQpdPipeSeries* FindPipeSeries(CQpdPipeSeriesArray* a, int hardId)
 {
-return (CQpdPipeSeries*)gdg((CObjArray*)a, hardId);
+return (CQpdPipeSeries*)ObjArrayFind((CObjArray*)a, hardId);
 }
 internal static unsafe CQpdPipeSeriesArray* AssignPipeSeriesArray(CQpdPipeSeriesArray* a, CQpdPipeSeriesArray* b)
 {
-gcz((CObjArray*)a, (CObjArray*)b);
+ObjArrayAssign((CObjArray*)a, (CObjArray*)b);
 return a;
 }
 internal static unsafe short fgu(CQpdDuctManifold* a)
@@ -186,38 +186,38 @@ internal static unsafe void SetVariableSetItemId(CQpdVariableSetItem* a, int id)
 }
 internal static unsafe CQpdVariableSetItem* GetVariableSetItem(CQpdVariableSet* a, int i)
 {
-return (CQpdVariableSetItem*)gdb((CObjArray*)a, i);
+return (CQpdVariableSetItem*)ObjArrayGetAt((CObjArray*)a, i);
 }
 [return: MarshalAs(UnmanagedType.U1)]
 internal static unsafe bool AddVariableSetItem(CQpdVariableSet* a, CQpdVariableSetItem* vsi)
 {
-return gdc((CObjArray*)a, (void*)vsi);
+return ObjArrayAdd((CObjArray*)a, vsi);
 }
 internal static unsafe void AddVariableSetItem(CQpdVariableSet* a, CQpdVariableSet* vs)
 {
-gdc((CObjArray*)a, (CObjArray*)vs);
+ObjArrayAdd((CObjArray*)a, (CObjArray*)vs);
 }
 internal static unsafe CQpdVariableSet* AssignVariableSet(CQpdVariableSet* a, CQpdVariableSet* b)
 {
-gcz((CObjArray*)a, (CObjArray*)b);
+ObjArrayAssign((CObjArray*)a, (CObjArray*)b);
 return a;
 }
 internal static unsafe CFileUpdateInfo* GetFileUpdateInfo(CFileUpdateInfoArray* a, int i)
 {
-return (CFileUpdateInfo*)gdb((CObjArray*)a, i);
+return (CFileUpdateInfo*)ObjArrayGetAt((CObjArray*)a, i);
 }
 [return: MarshalAs(UnmanagedType.U1)]
 internal static unsafe bool AddFileUpdateInfo(CFileUpdateInfoArray* a, CFileUpdateInfo* ui)
 {
-return gdc((CObjArray*)a, (void*)ui);
+return ObjArrayAdd((CObjArray*)a, ui);
 }
 internal static unsafe void AddFileUpdateInfo(CFileUpdateInfoArray* a, CFileUpdateInfoArray* ua)
 {
-gdc((CObjArray*)a, (CObjArray*)ua);
+ObjArrayAdd((CObjArray*)a, (CObjArray*)ua);
 }
 internal static unsafe void ClearFileUpdateInfos(CFileUpdateInfoArray* a)
 {
-gcv((CBinArray*)a);
+BinArrayClear((CBinArray*)a);
 }
 internal static unsafe int fio(CQpdCurve* a)
 {
@@ -257,20 +257,20 @@ internal static unsafe void SetProductSearchItemTypeId(CQpdProductSearchItem* a,
 }
 internal static unsafe CQpdProductSearchItem* GetProductSearchItem(CQpdProductSearchResults* a, int i)
 {
-return (CQpdProductSearchItem*)gdb((CObjArray*)a, i);
+return (CQpdProductSearchItem*)ObjArrayGetAt((CObjArray*)a, i);
 }
 [return: MarshalAs(UnmanagedType.U1)]
 internal static unsafe bool AddProductSearchItem(CQpdProductSearchResults* a, CQpdProductSearchItem* si)
 {
-return gdc((CObjArray*)a, (void*)si);
+return ObjArrayAdd((CObjArray*)a, si);
 }
 internal static unsafe void AddProductSearchItem(CQpdProductSearchResults* a, CQpdProductSearchResults* ra)
 {
-gdc((CObjArray*)a, (CObjArray*)ra);
+ObjArrayAdd((CObjArray*)a, (CObjArray*)ra);
 }
 internal static unsafe CQpdProductSearchResults* AssignProductSearchResults(CQpdProductSearchResults* a, CQpdProductSearchResults* b)
 {
-gcz((CObjArray*)a, (CObjArray*)b);
+ObjArrayAssign((CObjArray*)a, (CObjArray*)b);
 return a;
 }
 internal static unsafe int* fkr(CQpdProductSearchFilterItem* a)
@@ -283,16 +283,16 @@ return *(int*)a;
 }
 internal static unsafe CQpdProductSearchFilterItem* GetProductSearchFilterItem(CQpdProductSearchFilterArray* a, int i)
 {
-return (CQpdProductSearchFilterItem*)gdb((CObjArray*)a, i);
+return (CQpdProductSearchFilterItem*)ObjArrayGetAt((CObjArray*)a, i);
 }
 [return: MarshalAs(UnmanagedType.U1)]
 internal static unsafe bool AddProductSearchFilterItem(CQpdProductSearchFilterArray* a, CQpdProductSearchFilterItem* fi)
 {
-return gdc((CObjArray*)a, (void*)fi);
+return ObjArrayAdd((CObjArray*)a, fi);
 }
 internal static unsafe void AddProductSearchFilterItem(CQpdProductSearchFilterArray* a, CQpdProductSearchFilterArray* fa)
 {
-gdc((CObjArray*)a, (CObjArray*)fa);
+ObjArrayAdd((CObjArray*)a, (CObjArray*)fa);
 }
 internal static unsafe sbyte* flk(CQpdProductSearch* a)
 {
@@ -308,7 +308,7 @@ return floorf(_X);
 }
 internal static unsafe sbyte* strchr(sbyte* _Str, int _Ch)
 {
-return (sbyte*)gpb(_Str, _Ch);
+return CrtStrchr(_Str, _Ch);
 }
 internal static float abs(float _X)
 {
@@ -322,12 +322,12 @@ return *(int*)a;
 }
 internal static unsafe CQpdExcludeItem* GetExcludeItem(CQpdExcludeItemArray* a, int i)
 {
-return (CQpdExcludeItem*)gdb((CObjArray*)a, i);
+return (CQpdExcludeItem*)ObjArrayGetAt((CObjArray*)a, i);
 }
 [return: MarshalAs(UnmanagedType.U1)]
 internal static unsafe bool AddExcludeItem(CQpdExcludeItemArray* a, CQpdExcludeItem* ex)
 {
-return gdc((CObjArray*)a, (void*)ex);
+return ObjArrayAdd((CObjArray*)a, ex);
 }
 internal static unsafe int* fmt(CQpdGroup* a)
 {
@@ -335,12 +335,12 @@ return (int*)a;
 }
 internal static unsafe CQpdGroup* GetGroup(CQpdGroupArray* a, int i)
 {
-return (CQpdGroup*)gdb((CObjArray*)a, i);
+return (CQpdGroup*)ObjArrayGetAt((CObjArray*)a, i);
 }
 [return: MarshalAs(UnmanagedType.U1)]
 internal static unsafe bool AddGroup(CQpdGroupArray* a, CQpdGroup* g)
 {
-return gdc((CObjArray*)a, (void*)g);
+return ObjArrayAdd((CObjArray*)a, g);
 }
 internal static float sqrt(float _X)
 {
@@ -377,8 +377,8 @@ return powf(_X, _Y);
 internal static unsafe void ProductSearchResultsToManaged(CQpdProductSearchResults* fromNodes, ref CProductSearchItem[] toNodes)
 {
 // toNodes always ends up with exactly length elements. With 5 existing elements and length 3,
-// Array.Resize keeps the first 3, and fok then fills each one in place through ref.
-int i, length = ewb((CObjArray*)fromNodes);
+// Array.Resize keeps the first 3, and ProductSearchItemToManaged then fills each one in place through ref.
+int i, length = ObjArrayCount((CObjArray*)fromNodes);
 if (null == toNodes)
 {
 toNodes = new CProductSearchItem[length];
@@ -392,7 +392,7 @@ if (0 < length)
 {
 do
 {
-fok(GetProductSearchItem(fromNodes, i), ref toNodes[i]);
+ProductSearchItemToManaged(GetProductSearchItem(fromNodes, i), ref toNodes[i]);
 ++i;
 }
 while (i < length);
@@ -415,7 +415,7 @@ do
 ref unitId item = ref mngIds[i];
 // Each native 16-bit value is cast straight to unitId, with no range check against the defined
 // members.
-item = (unitId)frm(natIds, i);
+item = (unitId)Int16ArrayGetAt(natIds, i);
 ++i;
 }
 while (i < len);
@@ -442,14 +442,14 @@ try
 // Ownership of the 12-byte block passes to m_ai only once the native constructor returns. If it
 // throws, the finally block frees the raw memory so nothing leaks. If allocation gave null, m_ai
 // stays null and every member below falls back to a no-op or zero.
-info = (null != mem) ? Module1.fwc(mem) : (CQbAttributeInfo*)null;
+info = (null != mem) ? Module1.InitAttributeInfo(mem) : (CQbAttributeInfo*)null;
 constructed = true;
 }
 finally
 {
 if (!constructed)
 {
-Module1.delete((void*)mem);
+Module1.delete(mem);
 }
 }
 m_ai = info;
@@ -459,8 +459,8 @@ private unsafe void ReleaseNative()
 CQbAttributeInfo* info = m_ai;
 if (null != info)
 {
-Module1.fwd(info);
-Module1.delete((void*)info);
+Module1.FreeAttributeInfo(info);
+Module1.delete(info);
 m_ai = null;
 }
 }
@@ -469,7 +469,7 @@ public unsafe void reset()
 CQbAttributeInfo* info = m_ai;
 if (null != info)
 {
-Module1.fwe(info);
+Module1.ResetAttributeInfo(info);
 }
 }
 public unsafe int nmbOfAttributes()
@@ -477,7 +477,7 @@ public unsafe int nmbOfAttributes()
 CQbAttributeInfo* info = m_ai;
 // An iterator whose native list was never created reports 0 attributes instead of dereferencing
 // null.
-return (null != info) ? Module1.fwf(info) : 0;
+return (null != info) ? Module1.AttributeInfoCount(info) : 0;
 }
 /// <summary>
 /// The returned pointer is still owned by this object and becomes dangling after Dispose. Callers
@@ -492,8 +492,8 @@ private unsafe void FinalizeNative()
 CQbAttributeInfo* info = m_ai;
 if (null != info)
 {
-Module1.fwd(info);
-Module1.delete((void*)info);
+Module1.FreeAttributeInfo(info);
+Module1.delete(info);
 m_ai = null;
 }
 }
@@ -507,8 +507,8 @@ CQbAttributeInfo* info = m_ai;
 // nothing and never frees the same block twice.
 if (null != info)
 {
-Module1.fwd(info);
-Module1.delete((void*)info);
+Module1.FreeAttributeInfo(info);
+Module1.delete(info);
 m_ai = null;
 }
 }
