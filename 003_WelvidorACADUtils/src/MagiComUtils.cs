@@ -612,7 +612,7 @@ namespace Welvidor.ACADUtils {
 		/// <summary>
 		/// Sets the MagiCAD .epj file access check flag of the current drawing.
 		/// </summary>
-		public void DisablePagiCADProjectFileAccessChecks()
+		public void DisableMagiCADProjectFileAccessChecks()
 		{
 			// Writing 1 to the "no check" flag switches the checks off.
 			SetPartAttribute<int>("", "/dwg/flag/noPrjFileAccessCheck", 1);
