@@ -1,21 +1,9 @@
 using Magiqpd;
-
 using Qbase;
-
 using System;
-
 using System.Collections.Generic;
-
-
-
 using System.IO;
-
 using System.Reflection;
-
-
-
-
-
 
 namespace Galbenix.BusinessLogic
 {
@@ -68,15 +56,15 @@ namespace Galbenix.BusinessLogic
                 // the caller.
                 ret = file.openDatabase(path + @"\Magiqpd.ddq", AppConstants.GetApplicationLocalDataFilePath(_sessionID + ".qpd"), true);
                 ret &= file.createRec(5591880u, shunt.ProductID);
-                ret &= file.setShort((short)1150, shunt.SizingMode);
-                ret &= file.setStr((short)1525, shunt.QmodelId);
-                ret &= file.setStr((short)1507, shunt.QModelParams);
-                ret &= file.setStr((short)1505, shunt.ProductID);
-                ret &= file.setStr((short)1503, shunt.Manufacturer);
-                ret &= file.setStr((short)1512, shunt.MarketArea);
-                ret &= file.setStr((short)8529, shunt.QpdWebLink);
-                ret &= file.setStr((short)9552, shunt.DescriptionGBR);
-                ret &= file.setStr((short)9551, shunt.DescriptionSWE);
+                ret &= file.setShort(1150, shunt.SizingMode);
+                ret &= file.setStr(1525, shunt.QmodelId);
+                ret &= file.setStr(1507, shunt.QModelParams);
+                ret &= file.setStr(1505, shunt.ProductID);
+                ret &= file.setStr(1503, shunt.Manufacturer);
+                ret &= file.setStr(1512, shunt.MarketArea);
+                ret &= file.setStr(8529, shunt.QpdWebLink);
+                ret &= file.setStr(9552, shunt.DescriptionGBR);
+                ret &= file.setStr(9551, shunt.DescriptionSWE);
                 SetRecordSubTypeCodes(shunt, ref file);
 
                 var d = shunt.CreateQModelParamsDictionary();
@@ -118,7 +106,7 @@ namespace Galbenix.BusinessLogic
                     functionId = 21,
                     subItemId = 201
                 };
-                file.setStructArray((short)1695, (Array)pci);
+                file.setStructArray(1695, pci);
                 ret &= file.saveRec();
 
                 if (!String.IsNullOrEmpty(shunt.QModelData))
@@ -169,7 +157,7 @@ namespace Galbenix.BusinessLogic
                     break;
             }
 
-            qpd_file_.setShortArray((short)1153, subTypes1);
+            qpd_file_.setShortArray(1153, subTypes1);
         }
     }
 }
