@@ -61,8 +61,7 @@ internal partial class Module1
             {
                 do
                 {
-                    ref short reference = ref ma[i];
-                    reference = Int16ArrayGetAt(a, i);
+                    ma[i] = Int16ArrayGetAt(a, i);
                     i++;
                 }
                 while (i < count);
@@ -111,8 +110,7 @@ internal partial class Module1
             {
                 do
                 {
-                    ref int reference = ref ma[i];
-                    reference = Int32ArrayGetAt(a, i);
+                    ma[i] = Int32ArrayGetAt(a, i);
                     i++;
                 }
                 while (i < count);
@@ -156,8 +154,7 @@ internal partial class Module1
             {
                 do
                 {
-                    ref float reference = ref ma[i];
-                    reference = FloatArrayGetAt(a, i);
+                    ma[i] = FloatArrayGetAt(a, i);
                     i++;
                 }
                 while (i < count);
@@ -201,8 +198,7 @@ internal partial class Module1
             {
                 do
                 {
-                    ref double reference = ref ma[i];
-                    reference = DoubleArrayGetAt(a, i);
+                    ma[i] = DoubleArrayGetAt(a, i);
                     i++;
                 }
                 while (i < count);
@@ -886,7 +882,7 @@ internal partial class Module1
     internal static unsafe void AddConnectionType(CQpdConnectionTypeArray* a, CQpd.connectionTypeId ctId)
     {
         // The enum is narrowed to short, so an id outside the short range wraps.
-        Int16ArrayAdd((CInt16Array*)a, (short)(int)ctId);
+        Int16ArrayAdd((CInt16Array*)a, (short)ctId);
     }
 
     internal static unsafe CQpdConnectionTypeArray* InitConnectionTypeArray(CQpdConnectionTypeArray* a)

@@ -358,13 +358,13 @@ internal static unsafe int strcat_s(void* _Dest, sbyte* _Source)
 {
 // _Dest must point to at least 200 writable bytes. strcat_s returns nonzero and does not append
 // when the combined string plus its terminator exceeds 200.
-return strcat_s((sbyte*)_Dest, (ulong)200, _Source);
+return strcat_s((sbyte*)_Dest, 200, _Source);
 }
 internal static unsafe int strcpy_s(void* _Dest, sbyte* _Source)
 {
 // The same 200-byte limit applies. A source of 200 characters or more makes strcpy_s fail with a
 // nonzero result.
-return strcpy_s((sbyte*)_Dest, (ulong)200, _Source);
+return strcpy_s((sbyte*)_Dest, 200, _Source);
 }
 internal static float log10(float _X)
 {
@@ -411,11 +411,9 @@ if (0 < len)
 {
 do
 {
-// Writing through a ref local updates the array element in place, with no copy.
-ref unitId item = ref mngIds[i];
 // Each native 16-bit value is cast straight to unitId, with no range check against the defined
 // members.
-item = (unitId)Int16ArrayGetAt(natIds, i);
+mngIds[i] = (unitId)Int16ArrayGetAt(natIds, i);
 ++i;
 }
 while (i < len);
