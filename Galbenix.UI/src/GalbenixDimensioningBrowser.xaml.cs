@@ -34,12 +34,12 @@ namespace Galbenix.UI
                 // extra headers.
                 WindowsFormsHost host = new WindowsFormsHost();
 
-                // Create the ActiveX control.
-                WinForms.WebBrowser axWindowsMediaPlayer1 = new WinForms.WebBrowser();
-                host.Child = axWindowsMediaPlayer1;
+                // Create the browser control.
+                WinForms.WebBrowser webBrowser = new WinForms.WebBrowser();
+                host.Child = webBrowser;
                 // Keeps script errors from the service page from opening dialogs over the CAD
                 // tool.
-                axWindowsMediaPlayer1.ScriptErrorsSuppressed = true;
+                webBrowser.ScriptErrorsSuppressed = true;
 
                 grid1.Children.Add(host);
 
@@ -143,7 +143,7 @@ namespace Galbenix.UI
                 {
                     // The POST is sent form-urlencoded with no-cache so that the service computes
                     // fresh results each time.
-                    axWindowsMediaPlayer1.Navigate(location, string.Empty, postDataBytes, "Content-Type: application/x-www-form-urlencoded" + System.Environment.NewLine + "Cache-Control: no-cache");
+                    webBrowser.Navigate(location, string.Empty, postDataBytes, "Content-Type: application/x-www-form-urlencoded" + System.Environment.NewLine + "Cache-Control: no-cache");
                 }
             }
             catch (ArgumentException argEx)
@@ -229,7 +229,7 @@ namespace Galbenix.UI
         public bool InputParametersOK;
         public ShuntProject preUpdateProject;
         /// <summary>
-        /// Initialized before the constructor body runs, so it is already set when line 223 reads
+        /// Initialized before the constructor body runs, so it is already set when the constructor reads
         /// it.
         /// </summary>
         private string sessionID = AppConstants.GetRandomSessionNumber();
