@@ -23,8 +23,8 @@ ObjArrayAdd((CObjArray*)a, (CObjArray*)fsa);
 }
 internal static unsafe CQpdFittingSizeArray* AssignFittingSizeArray(CQpdFittingSizeArray* a, CQpdFittingSizeArray* b)
 {
-// Returns a so that calls can be chained. The contents of b are only passed to ObjArrayAssign, never freed
-// here.
+// Returns a so that calls can be chained. The contents of b are only passed to ObjArrayAssign,
+// never freed here.
 ObjArrayAssign((CObjArray*)a, (CObjArray*)b);
 return a;
 }
@@ -377,7 +377,8 @@ return powf(_X, _Y);
 internal static unsafe void ProductSearchResultsToManaged(CQpdProductSearchResults* fromNodes, ref CProductSearchItem[] toNodes)
 {
 // toNodes always ends up with exactly length elements. With 5 existing elements and length 3,
-// Array.Resize keeps the first 3, and ProductSearchItemToManaged then fills each one in place through ref.
+// Array.Resize keeps the first 3, and ProductSearchItemToManaged then fills each one in place
+// through ref.
 int i, length = ObjArrayCount((CObjArray*)fromNodes);
 if (null == toNodes)
 {
